@@ -1,0 +1,11 @@
+using ExitGames.Client.Photon;
+using UnityEngine;
+
+/// <summary>
+/// Online state of a chat member; message holds a room name when status is 6.
+/// </summary>
+public class MemberStatus
+{
+    public int status;
+    public object message;
+}
