@@ -7,7 +7,6 @@ using System.Text;
 using LitJson;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.Chat;
-using P31.Net;
 
 public class ChatManager : MonoBehaviour, IChatClientListener
 {
