@@ -122,7 +122,7 @@ public class ChatIcon : MonoBehaviour
     /// Can run before Awake, so it forces initialization first; a null message only collapses the
     /// row and returns.
     /// </summary>
-    public void setChatMessage(ChatMessage chatMessage, int index, bool newMessage)
+    public void setChatMessage(ChatMessage chatMessage, int index, bool newMessage = false)
     {
         if (!this.inited)
         {

@@ -499,6 +499,8 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 		ExitGames.Client.Photon.Chat.ChatChannel inChannel = this.chatClient.PrivateChannels [channelName];
 		object msg = message;
 		Debug.Log (msg.ToString ());
+		if (sender != ConfigFile.UserId && msg is AddFriendMessage) HandleAddFriendMessage (channelName, (AddFriendMessage)msg);
+		else if (sender != ConfigFile.UserId && msg is InviteMessage) HandleInviteMessage ((InviteMessage)msg);
 	}
 
 	public int GetUserStatus (string user)

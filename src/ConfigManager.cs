@@ -23,19 +23,28 @@ public class Config : MonoBehaviour
     public List<ConfigValue> commonList;
     public List<ConfigValue> playerPrefList;
 
-    /// <summary>
-    /// These getters are stubs that always return 0 or an empty string.
-    /// </summary>
     public static int GetInt(string key)
     {
-        return 0;
+        int ivalue;
+        int.TryParse(ConfigManager.config.GetString(key), out ivalue);
+        return ivalue;
     }
     public static float GetFloat(string key)
     {
-		return 0;
+		float fvalue;
+		float.TryParse(ConfigManager.config.GetString(key), out fvalue);
+		return fvalue;
     }
+    /// <summary>
+    /// Looked up as prefs are: the profile's list, then the common list, then the player-pref list.
+    /// </summary>
     public string GetString(string key)
     {
+        foreach (List<ConfigValue> list in new List<ConfigValue>[] { configList, commonList, playerPrefList })
+        {
+            ConfigValue v = list.Find(delegate(ConfigValue x) { return x.key == key; });
+            if (v != null) return v.value;
+        }
         return string.Empty;
     }
 }

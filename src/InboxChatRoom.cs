@@ -13,7 +13,7 @@ public class InboxChatRoom : MonoBehaviour
 {
     public static InboxChatRoom Instance;
     public UIInput userInput;
-    public ChatViewInbox chatView;
+    public ChatView chatView;
     public UILabel connectedLabel;
     public UILabel notConnectedLabel;
     public UILabel chatNameLabel;

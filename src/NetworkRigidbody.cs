@@ -479,6 +479,7 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 		Transform flag = null;
 		while(flag == null) {
 			yield return new WaitForSeconds(0.5f);
+			flag = utiles.findChildByName<Transform>(this.transform, "flag", false);
 		}
 		Transform flagpole = utiles.findChildByName<Transform>(this.transform, "pole", false);
 		SkinnedMeshRenderer carflagMesh = flag.GetComponent<SkinnedMeshRenderer>();

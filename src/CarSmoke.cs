@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Tyre smoke of a network car.
+/// </summary>
+public class CarSmoke : MonoBehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Speed fines for the car it sits on.
+/// </summary>
+public class CarSpeedFines : MonoBehaviour {
+}

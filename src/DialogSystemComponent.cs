@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks an object that ChatOnClick may pick to chat with.
+/// </summary>
+public class DialogSystemComponent : MonoBehaviour {
+}

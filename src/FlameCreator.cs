@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Exhaust flames of a network car.
+/// </summary>
+public class FlameCreator : MonoBehaviour {
+}

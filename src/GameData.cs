@@ -1,0 +1,9 @@
+/// <summary>
+/// The player's game progress.
+/// </summary>
+public class GameData
+{
+	public static GameData Current = new GameData ();
+
+	public int rank;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// A car's lights.
+/// </summary>
+public class Lights : MonoBehaviour {
+}

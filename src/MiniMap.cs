@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The minimap camera; follows its target car.
+/// </summary>
+public class MiniMap : MonoBehaviour {
+	public GameObject target;
+}

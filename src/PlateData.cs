@@ -1,0 +1,5 @@
+/// <summary>
+/// A car's number plate data.
+/// </summary>
+public class PlateData {
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The chat's text input: an NGUI input field.
+/// </summary>
+public class UIInputDynamic : UIInput
+{
+}
