@@ -11,7 +11,7 @@ public class InboxHandler : MonoBehaviour
 	public List<IMResponeFriend> friends = new List<IMResponeFriend> ();
 	public bool update;
 	/// <summary>
-	/// The row copied for each friend; it may sit hidden in the page.
+	/// The row copied for each friend; when it sits in the page it is hidden there.
 	/// </summary>
 	public InboxItem itemPrefab;
 	public Transform grid;
@@ -21,7 +21,7 @@ public class InboxHandler : MonoBehaviour
 
 	protected void Start ()
 	{
-		itemPrefab.gameObject.SetActive (false);
+		update = true;
 	}
 
 	protected void OnEnable ()
@@ -57,6 +57,7 @@ public class InboxHandler : MonoBehaviour
 
 	void BuildRows ()
 	{
+		itemPrefab.gameObject.SetActive (false);
 		foreach (GameObject row in rows)
 			Destroy (row);
 		rows.Clear ();

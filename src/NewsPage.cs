@@ -12,16 +12,12 @@ public class NewsPage : MonoBehaviour
 
 	List<GameObject> rows = new List<GameObject> ();
 
-	void Start ()
-	{
-		itemPrefab.gameObject.SetActive (false);
-	}
-
 	void OnEnable ()
 	{
 		foreach (GameObject row in rows)
 			Destroy (row);
 		rows.Clear ();
+		itemPrefab.gameObject.SetActive (false);
 		if (InboxManager.instance == null)
 			return;
 		List<IMNews> news = new List<IMNews> (InboxManager.instance.news);

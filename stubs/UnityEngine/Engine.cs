@@ -142,7 +142,7 @@ namespace UnityEngine
 				g.destroyed = true;
 				objects.Remove (g);
 			}
-			if (go != null && go.transform.par != null) {
+			if ((object) go != null && go.transform.par != null) {
 				go.transform.par.kids.Remove (go.transform);
 				go.transform.par = null;
 			}
