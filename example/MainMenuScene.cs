@@ -17,6 +17,7 @@ public class MainMenuScene
 	public InboxUIHandler inbox;
 	public InboxChatRoom inboxChat;
 	public DriverSelector2 driver;
+	public DriverSelector bundledDriver;
 
 	// Points every server at the stand-ins on this machine: the web server listens on loopback, at
 	// GAME_WEB_PORT (or the given port, 0 = a free one); photon, chat, IM and token run in-process.
@@ -109,6 +110,7 @@ public class MainMenuScene
 		s.BuildChatPanel ();
 		s.BuildInbox ();
 		s.BuildDriver ();
+		s.BuildBundledDriver ();
 		return s;
 	}
 
@@ -233,12 +235,9 @@ public class MainMenuScene
 			GameObject part = Go (parts[i], racer.transform);
 			part.AddComponent<SkinnedMeshRenderer> ().material = new Material (Shader.Find ("Diffuse"));
 			meshes[i] = part.transform;
-			textures[i] = new string[] { "driver/" + parts[i] + "_0", "driver/" + parts[i] + "_1" };
-			foreach (string name in textures[i]) {
-				Texture2D blank = new Texture2D (1, 1);
-				blank.name = name;
-				Host.StoreAsset (name, blank);
-			}
+			textures[i] = new string[] { "drivers/" + parts[i] + "_0", "drivers/" + parts[i] + "_1" };
+			foreach (string name in textures[i])
+				Host.StoreAsset (name, Blank (name));
 		}
 		driver.body = meshes[0];
 		driver.face = meshes[1];
@@ -249,6 +248,28 @@ public class MainMenuScene
 		driver.helmet_textures = textures[2];
 		driver.flag_textures = textures[3];
 		racer.SetActive (true);
+	}
+
+	static Texture2D Blank (string name)
+	{
+		Texture2D blank = new Texture2D (1, 1);
+		blank.name = name;
+		return blank;
+	}
+
+	// A driver whose body textures come from the asset bundles under StreamingAssets, which ship with
+	// the example: each bundle file names the Resources path of its main asset, stored here.
+	void BuildBundledDriver ()
+	{
+		GameObject list = Go ("allBodyTextures");
+		list.AddComponent<DriverBodyTextures> ().textures = new string[] { "drivers/body_0", "drivers/body_1" };
+		Host.StoreAsset ("drivers/allBodyTextures", list);
+		GameObject preview = Go ("DriverPreview", null, false);
+		bundledDriver = preview.AddComponent<DriverSelector> ();
+		bundledDriver.bodyMesh = Go ("body", preview.transform);
+		bundledDriver.bodyMesh.AddComponent<SkinnedMeshRenderer> ().material = new Material (Shader.Find ("Diffuse"));
+		bundledDriver.loadingLabel = Label ("Loading", preview.transform);
+		preview.SetActive (true);
 	}
 
 	// Runs frames until the chat panel shows a channel that the chat has joined (at most seconds of
