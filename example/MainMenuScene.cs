@@ -313,7 +313,7 @@ public class MainMenuScene
 				foreach (Dictionary<string, ChatChannel> channels in new[] { manager.chatClient.PublicChannels, manager.chatClient.PrivateChannels })
 					foreach (ChatChannel channel in channels.Values)
 						foreach (object message in channel.Messages)
-							if (message is MessageClass && !((MessageClass)message).GetIsLoaded ())
+							if (message is ChatMessage && !((ChatMessage)message).GetIsLoaded ())
 								return false;
 		return true;
 	}

@@ -13,11 +13,13 @@ public class GUIManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows again the global chat that the inbox hid.
+	/// Shows again the global chat that the inbox hid; a hidden chat view is not found by
+	/// ChatView.instance, so the chat panel's own view is used then.
 	/// </summary>
 	public void EnableChat ()
 	{
-		if (ChatView.instance != null && ChatView.instance.anchor != null)
-			ChatView.instance.anchor.SetActive (true);
+		ChatView view = ChatView.instance != null ? ChatView.instance : ChatRoom.Instance != null ? ChatRoom.Instance.chatView : null;
+		if (view != null && view.anchor != null)
+			view.anchor.SetActive (true);
 	}
 }

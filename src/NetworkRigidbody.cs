@@ -639,9 +639,9 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 
 			int msgCount = 0;
 			stream.Serialize(ref msgCount);
-			// The skip check runs only when a state already exists and the counter read back is
-			// zero; any other counter value is accepted as it stands.
-			if(m_HasState && msgCount == 0) {
+			// The skip check runs only when a state already exists and the packet carries a counter;
+			// a packet from before the last one, by time or counter, is skipped.
+			if(m_HasState && msgCount != 0) {
 				if(m_State.timestampSrv > time || msgCount < m_lastMsg) {
 					Debug.Log("skip package");
 					// A skipped packet has already written its inputs into carControl, so the last
