@@ -295,14 +295,6 @@ public static class PhotonServer
 	}
 
 	/// <summary>
-	/// Takes the room off the lobby; whoever is inside stays.
-	/// </summary>
-	public static void CloseRoom (string name)
-	{
-		rooms.RemoveAll (r => r.name == name);
-	}
-
-	/// <summary>
 	/// Forgets every room, the client's connection and player, the chat server and the registered types.
 	/// </summary>
 	public static void Reset ()

@@ -74,10 +74,5 @@ namespace UnityEngine
 		public bool isPlaying {
 			get { return playing != null; }
 		}
-
-		public bool IsPlaying (string name)
-		{
-			return playing == name;
-		}
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's physics (the engine can't be had here): ray casts against sphere and
-// box colliders, and rigidbodies that move by their velocity each fixed step. No gravity, no contacts.
+// Stand-in for the Unity engine's physics (the engine can't be had here): ray casts against box
+// colliders, and rigidbodies that move by their velocity each fixed step. No gravity, no contacts.
 using System;
 
 namespace UnityEngine
@@ -67,28 +67,6 @@ namespace UnityEngine
 		{
 			distance = 0;
 			return false;
-		}
-	}
-
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-
-		internal override bool Raycast (Vector3 origin, Vector3 dir, float max, out float distance)
-		{
-			distance = 0;
-			Vector3 s = transform.lossyScale;
-			float r = radius * Math.Max (Math.Abs (s.x), Math.Max (Math.Abs (s.y), Math.Abs (s.z)));
-			Vector3 oc = origin - transform.TransformPoint (center);
-			float b = Vector3.Dot (oc, dir), c = oc.sqrMagnitude - r * r;
-			if (c <= 0 || b * b - c < 0)
-				return false;
-			float t = -b - (float) Math.Sqrt (b * b - c);
-			if (t < 0 || t > max)
-				return false;
-			distance = t;
-			return true;
 		}
 	}
 

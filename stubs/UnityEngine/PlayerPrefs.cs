@@ -38,18 +38,6 @@ namespace UnityEngine
 				return values.ContainsKey (key);
 		}
 
-		public static void DeleteKey (string key)
-		{
-			lock (gate)
-				values.Remove (key);
-		}
-
-		public static void DeleteAll ()
-		{
-			lock (gate)
-				values.Clear ();
-		}
-
 		public static void Save ()
 		{
 			lock (gate)

@@ -156,11 +156,5 @@ namespace UnityEngine
 		public Object mainAsset {
 			get { return main; }
 		}
-
-		// The bundle lets go of its asset.
-		public void Unload (bool unloadAllLoadedObjects)
-		{
-			main = null;
-		}
 	}
 }
