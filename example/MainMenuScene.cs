@@ -58,6 +58,23 @@ public class MainMenuScene
 		return button;
 	}
 
+	// A skinned mesh with a plain material of its own.
+	public static Renderer Mesh (string name, Transform parent, string shader = "Diffuse")
+	{
+		Renderer r = Go (name, parent).AddComponent<SkinnedMeshRenderer> ();
+		r.material = new Material (Shader.Find (shader));
+		return r;
+	}
+
+	// A blank texture named path, stored as Resources.Load (path) returns it.
+	public static Texture2D Blank (string path)
+	{
+		Texture2D blank = new Texture2D (1, 1);
+		blank.name = path;
+		Host.StoreAsset (path, blank);
+		return blank;
+	}
+
 	static ChatIcon.LangeGuiItems RowItems (GameObject row, string side)
 	{
 		Transform t = Go (side, row.transform).transform;
@@ -104,6 +121,7 @@ public class MainMenuScene
 		MainMenuScene s = new MainMenuScene ();
 		s.lobby = Go ("NetworkLobby").AddComponent<NetworkLobby> ();
 		s.chatManager = Go ("ChatManager").AddComponent<ChatManager> ();
+		Object.DontDestroyOnLoad (s.chatManager.gameObject); // the chat outlives levels
 		Go ("GUIManager").AddComponent<GUIManager> ();
 		s.inboxManager = Go ("InboxManager").AddComponent<InboxManager> ();
 		s.inboxManager.notificationIcon = Go ("InboxBadge");
@@ -232,12 +250,10 @@ public class MainMenuScene
 		string[][] textures = new string[parts.Length][];
 		Transform[] meshes = new Transform[parts.Length];
 		for (int i = 0; i < parts.Length; i++) {
-			GameObject part = Go (parts[i], racer.transform);
-			part.AddComponent<SkinnedMeshRenderer> ().material = new Material (Shader.Find ("Diffuse"));
-			meshes[i] = part.transform;
+			meshes[i] = Mesh (parts[i], racer.transform).transform;
 			textures[i] = new string[] { "drivers/" + parts[i] + "_0", "drivers/" + parts[i] + "_1" };
 			foreach (string name in textures[i])
-				Host.StoreAsset (name, Blank (name));
+				Blank (name);
 		}
 		driver.body = meshes[0];
 		driver.face = meshes[1];
@@ -250,13 +266,6 @@ public class MainMenuScene
 		racer.SetActive (true);
 	}
 
-	static Texture2D Blank (string name)
-	{
-		Texture2D blank = new Texture2D (1, 1);
-		blank.name = name;
-		return blank;
-	}
-
 	// A driver whose body textures come from the asset bundles under StreamingAssets, which ship with
 	// the example: each bundle file names the Resources path of its main asset, stored here.
 	void BuildBundledDriver ()
@@ -266,8 +275,7 @@ public class MainMenuScene
 		Host.StoreAsset ("drivers/allBodyTextures", list);
 		GameObject preview = Go ("DriverPreview", null, false);
 		bundledDriver = preview.AddComponent<DriverSelector> ();
-		bundledDriver.bodyMesh = Go ("body", preview.transform);
-		bundledDriver.bodyMesh.AddComponent<SkinnedMeshRenderer> ().material = new Material (Shader.Find ("Diffuse"));
+		bundledDriver.bodyMesh = Mesh ("body", preview.transform).gameObject;
 		bundledDriver.loadingLabel = Label ("Loading", preview.transform);
 		preview.SetActive (true);
 	}
@@ -318,17 +326,19 @@ public class MainMenuScene
 		return true;
 	}
 
-	// The rows as the chat view shows them, top to bottom: name and first line, then elapsed time.
-	public List<string> Rows ()
+	// The rows that a chat view (the chat panel's by default) shows, top to bottom.
+	public List<ChatIcon> Shown (ChatView view = null)
 	{
-		List<string> rows = new List<string> ();
-		foreach (ChatIcon row in chatView.children) {
-			if (row.currentChatMessage == null || row.transform.localScale.y == 0)
-				continue;
+		return (view ?? chatView).children.FindAll (row => row.currentChatMessage != null && row.transform.localScale.y != 0);
+	}
+
+	// The rows as the chat view shows them, top to bottom: name and first line, then elapsed time.
+	public List<string> Rows (ChatView view = null)
+	{
+		return Shown (view).ConvertAll (row => {
 			ChatIcon.LangeGuiItems items = row.Currect;
 			string text = items.messageName.text + (items.messageText.text.Length > 0 ? " " + items.messageText.text : "");
-			rows.Add (Regex.Replace (text, @"\[[0-9A-Fa-f#-]*\]", "") + " (" + items.messageTime.text + ")");
-		}
-		return rows;
+			return Regex.Replace (text, @"\[[0-9A-Fa-f#-]*\]", "") + " (" + items.messageTime.text + ")";
+		});
 	}
 }

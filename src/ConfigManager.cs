@@ -35,9 +35,6 @@ public class Config : MonoBehaviour
 		float.TryParse(ConfigManager.config.GetString(key), out fvalue);
 		return fvalue;
     }
-    /// <summary>
-    /// Looked up as prefs are: the profile's list, then the common list, then the player-pref list.
-    /// </summary>
     public string GetString(string key)
     {
         foreach (List<ConfigValue> list in new List<ConfigValue>[] { configList, commonList, playerPrefList })

@@ -1,14 +1,10 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// Lists the friends and the friend requests either way, blocked users left out.
 /// </summary>
 public class FriendsPage : InboxHandler
 {
-	public override void OnReceiveIMFriend (List<IMResponeFriend> f)
+	protected override bool Shows (IMResponeFriend frnd)
 	{
-		friends.RemoveAll (x => f.Exists (y => y.friendID == x.friendID));
-		friends.AddRange (f.FindAll (x => !x.isBlocked && !x.canSendFriendRequest ()));
-		update = true;
+		return !frnd.isBlocked && !frnd.canSendFriendRequest ();
 	}
 }

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A page listing friends, one row each: `friends` holds what is listed, and the rows are built
-/// again in Update whenever `update` is set. While enabled it hears InboxManager's friends events;
-/// this base lists every friend it hears of, pages narrow that in OnReceiveIMFriend.
+/// again in Update whenever `update` is set. While enabled it hears InboxManager's friends events
+/// and lists the friends that Shows keeps.
 /// </summary>
 public class InboxHandler : MonoBehaviour
 {
@@ -41,32 +41,45 @@ public class InboxHandler : MonoBehaviour
 	{
 		if (update) {
 			update = false;
-			BuildRows ();
+			BuildRows (rows, itemPrefab.gameObject, grid, rowHeight, friends.Count);
+			for (int i = 0; i < friends.Count; i++)
+				rows [i].GetComponent<InboxItem> ().Setup (friends [i], gameObject);
 		}
 	}
 
 	/// <summary>
-	/// Replaces the listed friends with these, adding new ones.
+	/// Drops the listed friends that f names again, then lists those of f that Shows keeps.
 	/// </summary>
 	public virtual void OnReceiveIMFriend (List<IMResponeFriend> f)
 	{
 		friends.RemoveAll (x => f.Exists (y => y.friendID == x.friendID));
-		friends.AddRange (f);
+		friends.AddRange (f.FindAll (Shows));
 		update = true;
 	}
 
-	void BuildRows ()
+	/// <summary>
+	/// Whether the page lists this friend; this base lists every one.
+	/// </summary>
+	protected virtual bool Shows (IMResponeFriend frnd)
 	{
-		itemPrefab.gameObject.SetActive (false);
+		return true;
+	}
+
+	/// <summary>
+	/// Puts in place of rows one shown copy of prefab per item under grid, rowHeight apart; the
+	/// prefab itself is hidden.
+	/// </summary>
+	public static void BuildRows (List<GameObject> rows, GameObject prefab, Transform grid, float rowHeight, int count)
+	{
+		prefab.SetActive (false);
 		foreach (GameObject row in rows)
 			Destroy (row);
 		rows.Clear ();
-		for (int i = 0; i < friends.Count; i++) {
-			GameObject row = (GameObject)Instantiate (itemPrefab.gameObject);
+		for (int i = 0; i < count; i++) {
+			GameObject row = (GameObject)Instantiate (prefab);
 			row.transform.parent = grid;
 			row.transform.localPosition = new Vector3 (0, -i * rowHeight, 0);
 			row.SetActive (true);
-			row.GetComponent<InboxItem> ().Setup (friends [i], gameObject);
 			rows.Add (row);
 		}
 	}

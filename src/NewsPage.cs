@@ -14,21 +14,10 @@ public class NewsPage : MonoBehaviour
 
 	void OnEnable ()
 	{
-		foreach (GameObject row in rows)
-			Destroy (row);
-		rows.Clear ();
-		itemPrefab.gameObject.SetActive (false);
-		if (InboxManager.instance == null)
-			return;
-		List<IMNews> news = new List<IMNews> (InboxManager.instance.news);
+		List<IMNews> news = InboxManager.instance != null ? new List<IMNews> (InboxManager.instance.news) : new List<IMNews> ();
 		news.Sort ((x, y) => y.time.CompareTo (x.time));
-		for (int i = 0; i < news.Count; i++) {
-			GameObject row = (GameObject)Instantiate (itemPrefab.gameObject);
-			row.transform.parent = grid;
-			row.transform.localPosition = new Vector3 (0, -i * rowHeight, 0);
-			row.SetActive (true);
-			row.GetComponent<NewsItem> ().Setup (news [i]);
-			rows.Add (row);
-		}
+		InboxHandler.BuildRows (rows, itemPrefab.gameObject, grid, rowHeight, news.Count);
+		for (int i = 0; i < news.Count; i++)
+			rows [i].GetComponent<NewsItem> ().Setup (news [i]);
 	}
 }

@@ -35,12 +35,7 @@ public static class PlayerPrefsWrapper
 		return null;
 	}
 
-	public static string GetString (string key)
-	{
-		return GetString (key, string.Empty);
-	}
-
-	public static string GetString (string key, string defaultValue)
+	public static string GetString (string key, string defaultValue = "")
 	{
 		string fullKey = FindKey (key);
 		return fullKey == null ? defaultValue : PlayerPrefs.GetString (fullKey, defaultValue);

@@ -1,14 +1,10 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// Lists the blocked users; their rows (BlockInboxItem) unblock them.
 /// </summary>
 public class SettingsPage : InboxHandler
 {
-	public override void OnReceiveIMFriend (List<IMResponeFriend> f)
+	protected override bool Shows (IMResponeFriend frnd)
 	{
-		friends.RemoveAll (x => f.Exists (y => y.friendID == x.friendID));
-		friends.AddRange (f.FindAll (x => x.isBlocked));
-		update = true;
+		return frnd.isBlocked;
 	}
 }

@@ -1,23 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static MainMenuScene;
 
 public class CarTests : GameTest
 {
 	const string Flag = "theme1/HD/flags/flag_";
-	string dataDir;
-
-	public override void Dispose ()
-	{
-		NumberPlateSetter.player_Area_plate = NumberPlateSetter.player_code_plate = NumberPlateSetter.player_number_plate = "";
-		if (dataDir != null)
-			Directory.Delete (dataDir, true);
-		base.Dispose ();
-	}
 
 	public class Board : MonoBehaviour
 	{
@@ -27,23 +18,7 @@ public class CarTests : GameTest
 		void SetImageName (string s) { text += "," + s; }
 	}
 
-	static GameObject Go (string name, Transform parent = null) { return MainMenuScene.Go (name, parent); }
-
 	static T Add<T> (string name, Transform parent = null) where T : Component { return Go (name, parent).AddComponent<T> (); }
-
-	static Texture2D Tex (string path)
-	{
-		Texture2D t = new Texture2D (1, 1) { name = path };
-		Host.StoreAsset (path, t);
-		return t;
-	}
-
-	static Renderer Rend (string name, Transform parent, string shader = "Diffuse")
-	{
-		Renderer r = Add<SkinnedMeshRenderer> (name, parent);
-		r.material = new Material (Shader.Find (shader));
-		return r;
-	}
 
 	static void Set (params string[] pairs)
 	{
@@ -78,11 +53,11 @@ public class CarTests : GameTest
 			car.AddComponent (type);
 		foreach (string n in new[] { "Label", "NOS", "CoM", "RacerSeatPosition" })
 			Go (n, t);
-		Rend ("cone", t);
+		Mesh ("cone", t);
 		if (flag)
-			Rend ("flag", t);
+			Mesh ("flag", t);
 		foreach (string n in new[] { "paint", "windows" })
-			Rend (n, t).gameObject.AddComponent<SetTextureFromPlayerPref> ().prefName = n;
+			Mesh (n, t).gameObject.AddComponent<SetTextureFromPlayerPref> ().prefName = n;
 		Add<AttachPlate> ("plate", t);
 		Add<Board> ("InfoBoard", t);
 		Add<Projector> ("Projector_Dirt", t).material = new Material (Shader.Find ("Projector"));
@@ -90,8 +65,8 @@ public class CarTests : GameTest
 		GameObject racer = Go ("Racer");
 		Host.StoreAsset ("Racer", racer);
 		PrepareRacer prep = racer.AddComponent<PrepareRacer> ();
-		prep.body = Rend ("body", racer.transform);
-		prep.flag = Rend ("racerFlag", racer.transform);
+		prep.body = Mesh ("body", racer.transform);
+		prep.flag = Mesh ("racerFlag", racer.transform);
 	}
 
 	static NetworkRigidbody Spawn (int owner)
@@ -106,8 +81,9 @@ public class CarTests : GameTest
 		GameObject plate = Go ("Plate");
 		Host.StoreAsset ("plate", plate);
 		NumberPlateSetter s = plate.AddComponent<NumberPlateSetter> ();
-		foreach (string n in new[] { "area", "code", "number" })
-			typeof (NumberPlateSetter).GetField (n + "Label").SetValue (s, MainMenuScene.Label (n, plate.transform));
+		s.areaLabel = Label ("area", plate.transform);
+		s.codeLabel = Label ("code", plate.transform);
+		s.numberLabel = Label ("number", plate.transform);
 		Add<NumbersPlatesPrefabs> ("Plates").platePrefab = plate;
 	}
 
@@ -142,10 +118,10 @@ public class CarTests : GameTest
 		Add<RacingHUD> ("racingHUD");
 		Add<MiniMap> ("Camera", Go ("miniMap").transform);
 		Material suit = new Material (Shader.Find ("Diffuse"));
-		suit.mainTexture = Tex ("suits/red");
+		suit.mainTexture = Blank ("suits/red");
 		Host.StoreAsset ("suits/red_mat", suit);
 		Set ("driver_body_texture", "suits/red_mat");
-		Rend ("body", Go ("Racer").transform);
+		Mesh ("body", Go ("Racer").transform);
 		return Add<SelectedCar2> ("Spawner");
 	}
 
@@ -240,7 +216,7 @@ public class CarTests : GameTest
 		Plates ();
 		NumberPlateSetter.player_Area_plate = NumberPlateSetter.player_code_plate = NumberPlateSetter.player_number_plate = "7";
 		Set ("car_CountryCode", "SA");
-		Texture2D flag = Tex (Flag + "SA"), suit = Tex ("Body/racerDiff1");
+		Texture2D flag = Blank (Flag + "SA"), suit = Blank ("Body/racerDiff1");
 		NetworkRigidbody car = Spawn (0);
 		Assert.True (car.IsMine && !car.enabled);
 		Assert.Equal ("777", PlateText (car));
@@ -324,7 +300,7 @@ public class CarTests : GameTest
 		Plates ();
 		Go ("cars");
 		RacingSystem rs = Add<RacingSystem> ("racingSystem");
-		Texture2D suit = Tex ("suits/blue"), paint = Tex ("paints/red");
+		Texture2D suit = Blank ("suits/blue"), paint = Blank ("paints/red");
 		NetworkRigidbody car = Spawn (1);
 		Call (car, "receiveInit", 13);
 		Assert.True (car.IsPlayer && car.IsMultiplayer && !car.IsMine && !car.IsAI);
@@ -353,7 +329,7 @@ public class CarTests : GameTest
 	{
 		Online ();
 		CarPrefab ();
-		Host.StoreAsset ("PlayerName", MainMenuScene.Label ("ppname", Go ("PlayerName").transform).transform.parent.gameObject);
+		Host.StoreAsset ("PlayerName", Label ("ppname", Go ("PlayerName").transform).transform.parent.gameObject);
 		InitializeMultiplayerTimeTrialMode mode = Add<InitializeMultiplayerTimeTrialMode> ("Game");
 		PhotonPlayer rival = PhotonNetwork.playerList[0];
 		typeof (PhotonPlayer).GetProperty ("name").SetValue (rival, "Rival");
@@ -374,11 +350,11 @@ public class CarTests : GameTest
 	{
 		Online ();
 		CarPrefab (false);
-		Texture2D sa = Tex (Flag + "SA"), ae = Tex (Flag + "AE");
+		Texture2D sa = Blank (Flag + "SA"), ae = Blank (Flag + "AE");
 		NetworkRigidbody car = Spawn (1);
 		Call (car, "receiveCountry", "SA");
 		Host.Run (1);
-		Renderer flag = Rend ("flag", car.transform);
+		Renderer flag = Mesh ("flag", car.transform);
 		Host.Run (0.6f);
 		Assert.Same (sa, Worn (flag));
 		car.country = "AE";
@@ -419,54 +395,42 @@ public class CarTests : GameTest
 		Assert.True (glass.activeSelf && !stereo.isPlaying);
 	}
 
-	// Bundle files under <DataPath>/StreamingAssets/, each naming the Resources path of its main asset.
-	DriverBodyTextures Bundles (params string[] suits)
-	{
-		Host.DataPath = dataDir = Directory.CreateTempSubdirectory ().FullName;
-		Directory.CreateDirectory (dataDir + "/StreamingAssets/drivers");
-		DriverBodyTextures list = Add<DriverBodyTextures> ("list");
-		Host.StoreAsset ("drivers/list", list.gameObject);
-		list.textures = suits;
-		Bundle ("drivers/allBodyTextures", "drivers/list");
-		foreach (string suit in suits)
-			Bundle (suit, Tex ("suits/" + suit).name);
-		return list;
-	}
-
-	void Bundle (string name, string asset) { File.WriteAllText (dataDir + "/StreamingAssets/" + name + ".assetBundle_android", asset); }
-
+	// A bundled driver beside the menu's, reading the bundles that ship with the example.
 	static DriverSelector Selector ()
 	{
 		DriverSelector s = Add<DriverSelector> ("Driver");
-		s.bodyMesh = Rend ("suit", s.transform).gameObject;
-		s.loadingLabel = MainMenuScene.Label ("loading", s.transform);
+		s.bodyMesh = Mesh ("suit", s.transform).gameObject;
+		s.loadingLabel = Label ("loading", s.transform);
 		Host.Run (0.2f);
 		return s;
 	}
 
 	[Fact]
-	public void BundledSuitsLoadFirstIsSavedAndClicksCycle ()
+	public void MenuBundledDriverLoadsAndClicksCycleAndSave ()
 	{
-		Bundles ("drivers/blue", "drivers/red");
-		DriverSelector s = Selector ();
+		DriverSelector s = MainMenu ().bundledDriver;
+		Host.Run (0.2f);
 		Assert.Equal ("loading done", s.loadingLabel.text);
-		foreach (string suit in new[] { "drivers/blue", "drivers/red", "drivers/blue" }) {
-			Assert.Equal ("suits/" + suit, WornName (s.bodyMesh.transform));
+		foreach (string suit in new[] { "drivers/body_0", "drivers/body_1", "drivers/body_0" }) {
+			Assert.Equal (suit, WornName (s.bodyMesh.transform));
 			Assert.Equal (suit, Saved ("driver_body_texture"));
 			s.SendMessage ("OnMouseDown");
 		}
 	}
 
 	[Fact]
-	public void BundledSuitsSavedShownUnknownFallsBackEmptyListStops ()
+	public void BundledSuitsFirstIsSavedSavedShownUnknownFallsBackEmptyListStops ()
 	{
-		DriverBodyTextures list = Bundles ("drivers/blue", "drivers/red");
-		Set ("driver_body_texture", "drivers/red");
-		Assert.Equal ("suits/drivers/red", WornName (Selector ().bodyMesh.transform));
+		MainMenu ();
+		Set ("driver_body_texture", "");
+		Assert.Equal ("drivers/body_0", WornName (Selector ().bodyMesh.transform));
+		Assert.Equal ("drivers/body_0", Saved ("driver_body_texture"));
+		Set ("driver_body_texture", "drivers/body_1");
+		Assert.Equal ("drivers/body_1", WornName (Selector ().bodyMesh.transform));
 		Set ("driver_body_texture", "drivers/gone");
-		Assert.Equal ("suits/drivers/blue", WornName (Selector ().bodyMesh.transform));
+		Assert.Equal ("drivers/body_0", WornName (Selector ().bodyMesh.transform));
 		Assert.Equal ("drivers/gone", Saved ("driver_body_texture"));
-		list.textures = new string[0];
+		Resources.Load<DriverBodyTextures> ("drivers/allBodyTextures").textures = new string[0];
 		Assert.Equal ("no drivers found", Selector ().loadingLabel.text);
 	}
 
@@ -519,13 +483,13 @@ public class CarTests : GameTest
 		Host.StoreAsset ("helmets/gold", Add<GhutraAnimation> ("helmets/gold").gameObject);
 		DriverCustomizer c = Add<DriverCustomizer> ("Racer");
 		c.helmet = Go ("helmetSlot", c.transform).transform;
-		c.body = Rend ("body", c.transform).transform;
+		c.body = Mesh ("body", c.transform).transform;
 		c.colorCombinations = new DriverCustomizer.Combination[3];
 		for (int i = 0; i < 3; i++) {
 			c.colorCombinations[i] = new DriverCustomizer.Combination ();
-			c.colorCombinations[i].body_texture = Tex ("suits/" + i).name;
+			c.colorCombinations[i].body_texture = Blank ("suits/" + i).name;
 		}
-		Tex ("Body/racerDiff1");
+		Blank ("Body/racerDiff1");
 		Host.Frame ();
 		return c;
 	}
@@ -587,7 +551,7 @@ public class CarTests : GameTest
 		Shader.Find ("Reflective").properties.Add ("_Cube");
 		SceneParameters scene = Add<SceneParameters> ("Scene");
 		CubemapSetter car = Add<CubemapSetter> ("Car");
-		Renderer shiny = Rend ("body", car.transform, "Reflective"), matt = Rend ("seat", Go ("inside", car.transform).transform);
+		Renderer shiny = Mesh ("body", car.transform, "Reflective"), matt = Mesh ("seat", Go ("inside", car.transform).transform);
 		Host.Frame ();
 		Assert.True (Logged ("Error", "cubmap is null"));
 		Assert.Null (shiny.material.GetTexture ("_Cube"));

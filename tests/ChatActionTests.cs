@@ -8,43 +8,6 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class ChatActionTests : GameTest
 {
-	MainMenuScene scene;
-	ChatManager bob;
-
-	// Signs in as "me" with a second chat user "bob": his manager is off the loop and driven by Pump.
-	void SignIn ()
-	{
-		scene = MainMenu ();
-		bob = MainMenuScene.Go ("Bob").AddComponent<ChatManager> ();
-		bob.enabled = false;
-		bob.gameObject.SetActive (false);
-		ChatManager.Instance = scene.chatManager;
-		As ("bob", bob.Init);
-		Pump ();
-	}
-
-	// The prefs hold one user: ConfigFile.UserId and the player name are read at each access. Bob's
-	// name is his id: chat replies go to the name a request came from.
-	static void As (string id, Action act)
-	{
-		PlayerPrefs.SetString ("UserId", id);
-		PlayerPrefs.SetString ("playerName", id == "me" ? "Player" : id);
-		act ();
-		PlayerPrefs.SetString ("UserId", "me");
-		PlayerPrefs.SetString ("playerName", "Player");
-	}
-
-	void Pump ()
-	{
-		As ("bob", () => { for (int i = 0; i < 8; i++) bob.Update (); });
-		Settle (0.1f);
-	}
-
-	void Settle (float seconds)
-	{
-		MainMenuScene.Settle (seconds, scene.chatManager, bob);
-	}
-
 	void Say (string text)
 	{
 		As ("bob", () => bob.DoSend ("Global", text));
@@ -53,7 +16,7 @@ public class ChatActionTests : GameTest
 
 	ChatIcon Row (string senderId)
 	{
-		return scene.chatView.children.FirstOrDefault (r => r.currentChatMessage != null && r.transform.localScale.y != 0 && r.currentChatMessage.SenderId == senderId);
+		return scene.Shown ().Find (r => r.currentChatMessage.SenderId == senderId);
 	}
 
 	static void Click (GameObject button)
@@ -78,7 +41,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void ReportingALineSendsTheChannelsMessagesAsJson ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		MainMenuScene.Go ("DriftClub").AddComponent<DriftClubManager> ();
 		Say ("you drive like a cow");
 		Row ("bob").SendMessage ("DoReport"); // what its report button sends; rows keep that button hidden
@@ -93,7 +56,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void MutingASenderTakesHisLinesOffTheRows ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		scene.Send ("hi all");
 		Say ("spam");
 		Click (scene.chatRoom.muteBtn);
@@ -109,7 +72,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void PrivateMessageFromARowReachesTheSenderUnlessHeIsBlocked ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		Say ("anyone?");
 		Click (Row ("bob").Currect.pm);
 		Answer ("Message to bob", "hi bob");
@@ -124,7 +87,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void InvitingARowsSenderPublishesAGameInvite ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		Say ("up for a race?");
 		Enter ("r1", null);
 		Click (scene.chatRoom.inviteButton);
@@ -141,7 +104,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void ToolbarModesPickTheRowButtonsAndEachHintShowsOnce ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		scene.Send ("mine");
 		Say ("his");
 		Func<string, bool[]> buttons = id => new[] { Row (id).Currect.pm.activeSelf, Row (id).Currect.mute.activeSelf, Row (id).Currect.invite.activeSelf };
@@ -195,7 +158,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void JoiningAFriendsStartedGameFromHisInviteLoadsItsTrack ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		Open ("r1", 2, true, new Hashtable { { "gameStarted", true } });
 		Assert.Null (InvitedBy ("r1", "carl"));
 		ChatIcon row = InvitedBy ("r1");
@@ -210,7 +173,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void JoinButtonShowsOnlyForAnOpenPlayingRoomOfTheSenderWhileWeAreOutOfRooms ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		Open ("full", 4, true);
 		Open ("waiting", 1, false);
 		Open ("open", 1, true);
@@ -235,7 +198,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void ARefusedTokenJoinsNothingAndAGameNotStartedByItsMasterLoadsNoTrack ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		Open ("r1", 2, true);
 		ChatIcon row = InvitedBy ("r1");
 		InAppRecieptManager.NextReply = new TokenReply { Error = "expired" };
@@ -256,7 +219,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void AFreeRoomsChannelHearsWhenWeJoinAndLeaveTheRoom ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		As ("bob", () => bob.JoinChannel ("free1"));
 		Enter ("race1", new Hashtable { { "RoomType", "Race" } });
 		PhotonNetwork.LeaveRoom ();
@@ -277,8 +240,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void JoinAndLeaveNoticesLeaveTheGlobalListBackInTheMainMenuOnly ()
 	{
-		SignIn ();
-		GameObject.DontDestroyOnLoad (scene.chatManager.gameObject); // the chat outlives levels
+		MainMenuWithBob ();
 		Say ("[00FF00]has joined the room!");
 		Say ("gg");
 		Say ("[FF0000]has left the room!");
@@ -297,7 +259,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void AFriendRequestOverChatAcceptedAddsTheFriendAndRejectedRemovesHimEachWithAReply ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		As ("bob", () => bob.SendAddFriendRequest ("me"));
 		Settle (0.1f);
 		Answer ("bob wants to add you as friend");
@@ -315,7 +277,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void RepliesToOurFriendRequestAddOrRemoveTheFriendWithoutADialog ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		foreach (bool accept in new[] { true, false }) {
 			As ("bob", () => bob.chatClient.SendPrivateMessage ("me", new AddFriendMessage { Sender = "bob", Accept = accept, Reject = !accept }));
 			Settle (0.1f);
@@ -334,7 +296,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void AGroupInviteAcceptedJoinsTheGroupChannelAndRejectedLeavesIt ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		GroupsManager.Instance.MyGroups ["g1"] = Drifters ("bob");
 		As ("bob", () => bob.SendInviteGroupRequest ("me", "g2"));
 		Settle (0.1f);
@@ -359,7 +321,7 @@ public class ChatActionTests : GameTest
 	[Fact]
 	public void TheGroupPickerInvitesAndTheAcceptAddsTheMember ()
 	{
-		SignIn ();
+		MainMenuWithBob ();
 		GameObject prefab = MainMenuScene.Go ("SelectRoom");
 		prefab.AddComponent<SelectGroup> ();
 		Host.StoreAsset ("SelectRoom", prefab);

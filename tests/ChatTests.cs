@@ -7,19 +7,6 @@ using Xunit;
 
 public class ChatTests : GameTest
 {
-	// A second player, "bob", in this process: his ChatManager connects while the pref says "bob".
-	static ChatManager Bob (MainMenuScene s)
-	{
-		PlayerPrefs.SetString ("UserId", "bob");
-		ChatManager bob = MainMenuScene.Go ("BobChat").AddComponent<ChatManager> ();
-		Host.Frame ();
-		PlayerPrefs.SetString ("UserId", "me");
-		ChatManager.Instance = s.chatManager;
-		MainMenuScene.Settle (0.2f, s.chatManager, bob);
-		Assert.Contains ("Global", bob.JoinedChannels);
-		return bob;
-	}
-
 	static List<string> Lines (ChatManager m, string channel = "Global")
 	{
 		List<object> msgs;
@@ -40,7 +27,7 @@ public class ChatTests : GameTest
 
 	static ChatIcon Shown (MainMenuScene s, string text)
 	{
-		return s.chatView.children.Single (r => r.currentChatMessage != null && r.transform.localScale.y != 0 && r.currentChatMessage.Message == text);
+		return s.Shown ().Single (r => r.currentChatMessage.Message == text);
 	}
 
 	static void Click (MainMenuScene s, string button)
@@ -79,11 +66,11 @@ public class ChatTests : GameTest
 	[Fact]
 	public void ALineSentOnOneClientArrivesRebuiltInAnotherClientsChat ()
 	{
-		MainMenuScene s = MainMenu ();
-		ChatManager bob = Bob (s);
+		MainMenuScene s = MainMenuWithBob ();
+		Assert.Contains ("Global", bob.JoinedChannels);
 		s.chatManager.DoSend ("Global", "hello bob");
-		MainMenuScene.Settle (0.1f, s.chatManager, bob);
-		ChatMessage got = (ChatMessage)Assert.Single (bob.chatMsgs["Global"]);
+		Pump ();
+		ChatMessage got = (ChatMessage)Assert.Single (bob.chatClient.PublicChannels["Global"].Messages);
 		Assert.NotSame (s.chatManager.chatMsgs["Global"][0], got);
 		Assert.True (got.GetIsLoaded ());
 		Assert.NotNull (got.GetData ());
@@ -273,29 +260,20 @@ public class ChatTests : GameTest
 	}
 
 	[Fact]
-	public void AFriendsStatusReachesTheMembersList ()
+	public void ClubMembersAreWatchedWithTheirStatusMessageAndUnknownOrDepartedUsersAreOffline ()
 	{
-		MainMenuScene s = MainMenu ();
-		ChatManager bob = Bob (s);
-		s.chatManager.chatClient.AddFriends (new[] { "bob" });
-		bob.chatClient.SetOnlineStatus (ChatUserStatus.Playing, "Room1");
-		MainMenuScene.Settle (0.1f, s.chatManager, bob);
-		Assert.Equal (ChatUserStatus.Playing, s.chatManager.GetUserStatus ("bob"));
-		Assert.Equal ("Room1", s.chatManager.GetMemberStatus ("bob").message);
-		Assert.Equal (ChatUserStatus.Playing, s.chatManager.playingOnline["bob"].status);
-	}
-
-	[Fact]
-	public void ClubMembersAreWatchedAndUnknownOrDepartedUsersAreOffline ()
-	{
-		MainMenuScene s = MainMenu ();
-		ChatManager bob = Bob (s);
+		MainMenuScene s = MainMenuWithBob ();
 		DriftClubManager club = Club (true, "bob");
 		Reopen (s, ChatRoom.RoomType.Club);
 		Assert.Equal (ChatUserStatus.Online, s.chatManager.GetUserStatus ("bob"));
 		Assert.Equal (ChatUserStatus.Online, club.joinedClub.members[0].status);
+		bob.chatClient.SetOnlineStatus (ChatUserStatus.Playing, "Room1");
+		Settle (0.1f);
+		Assert.Equal (ChatUserStatus.Playing, s.chatManager.GetUserStatus ("bob"));
+		Assert.Equal ("Room1", s.chatManager.GetMemberStatus ("bob").message);
+		Assert.Equal (ChatUserStatus.Playing, s.chatManager.playingOnline["bob"].status);
 		bob.OnApplicationQuit ();
-		MainMenuScene.Settle (0.1f, s.chatManager, bob);
+		Settle (0.1f);
 		Assert.Equal (ChatUserStatus.Offline, s.chatManager.GetUserStatus ("bob"));
 		Assert.Equal (ChatUserStatus.Offline, club.joinedClub.members[0].status);
 		Assert.NotNull (s.chatManager.GetMemberStatus ("bob"));
@@ -304,11 +282,13 @@ public class ChatTests : GameTest
 	}
 
 	[Fact]
-	public void TheOptionsButtonTogglesItsPopupAndClosesTheOthers ()
+	public void TheOptionsButtonTogglesItsPopupAndClosesTheOthersAsARowClickOrRedrawDoesAndOwnLinesHaveNoOptions ()
 	{
 		MainMenuScene s = MainMenu ();
 		Receive (s, "bob", "a");
 		Receive (s, "carl", "b");
+		foreach (ChatIcon row in s.chatView.children)
+			Options (row);
 		ChatOptions a = Options (Shown (s, "a")), b = Options (Shown (s, "b"));
 		a.SendMessage ("OnClick");
 		Assert.True (a.Popup.activeSelf);
@@ -317,17 +297,6 @@ public class ChatTests : GameTest
 		Assert.True (b.Popup.activeSelf);
 		b.SendMessage ("OnClick");
 		Assert.False (b.Popup.activeSelf);
-	}
-
-	[Fact]
-	public void ARowClickOrRedrawClosesThePopupAndOwnLinesHaveNoOptions ()
-	{
-		MainMenuScene s = MainMenu ();
-		Receive (s, "bob", "a");
-		Receive (s, "carl", "b");
-		foreach (ChatIcon row in s.chatView.children)
-			Options (row);
-		ChatOptions a = Options (Shown (s, "a")), b = Options (Shown (s, "b"));
 		b.SendMessage ("OnClick");
 		Shown (s, "b").SendMessage ("OnClick");
 		Assert.False (b.Popup.activeSelf);

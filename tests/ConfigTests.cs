@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using CV = Config.ConfigValue;
@@ -99,24 +98,40 @@ public class ConfigTests : GameTest
 	}
 
 	[Fact]
-	public void AudioIsScaledByItsTypeVolumeLocalizedAndPitchedByTimeScale ()
+	public void AudioIsScaledByItsTypeVolumeLocalizedInTheListedLanguagesOnlyAndPitchedByTimeScaleWithinMinAndMax ()
 	{
 		PlayerPrefs.SetFloat ("SFXVolume", 0.25f);
-		Translations.CurrentLanguage = LanguageCode.AR;
 		AudioClip ar = new AudioClip ();
 		Host.StoreAsset ("AR/horn", ar);
+		AudioSource en = Sound (ControlAudioVolume.AudioType.SFX, 1, true);
+		AudioClip clip = en.clip;
+		Host.Frame ();
+		Assert.Same (clip, en.clip);
+		Assert.True (en.isPlaying);
+		Translations.CurrentLanguage = LanguageCode.AR;
 		AudioSource a = Sound (ControlAudioVolume.AudioType.SFX, 0.8f, true);
 		AudioSource b = a.gameObject.AddComponent<AudioSource> ();
-		ControlAudioVolume c = a.GetComponent<ControlAudioVolume> ();
+		AudioSource plain = Sound (ControlAudioVolume.AudioType.SFX);
+		clip = plain.clip;
+		ControlAudioVolume c = plain.GetComponent<ControlAudioVolume> ();
 		c.changePitch = true;
-		c.minPitch = 0.5f;
+		c.minPitch = 0.8f;
+		c.maxPitch = 1.2f;
 		Time.timeScale = 0.9f;
 		Host.Frame ();
 		Assert.Equal (0.2f, a.volume, 4);
 		Assert.Equal (0.25f, b.volume, 4);
 		Assert.Same (ar, a.clip);
 		Assert.True (a.isPlaying);
-		Assert.Equal (0.9f, a.pitch, 4);
+		Assert.Same (clip, plain.clip);
+		Assert.Equal (0.9f, plain.pitch, 4);
+		Assert.Equal (1f, en.pitch, 4);
+		Time.timeScale = 0.5f;
+		Host.Frame ();
+		Assert.Equal (0.8f, plain.pitch, 4);
+		Time.timeScale = 2;
+		Host.Frame ();
+		Assert.Equal (1.2f, plain.pitch, 4);
 	}
 
 	[Fact]
@@ -134,37 +149,6 @@ public class ConfigTests : GameTest
 		Assert.Equal (new[] { 0.3f, 0.5f, 0.7f, 0.3f }, new[] { sfx.volume, music.volume, voice.volume, later.volume });
 	}
 
-	[Fact]
-	public void ClipIsKeptOutsideTheListedLanguagesAndPitchIsClampedToMinAndMax ()
-	{
-		Host.StoreAsset ("AR/horn", new AudioClip ());
-		AudioSource en = Sound (ControlAudioVolume.AudioType.SFX, 1, true);
-		AudioClip clip = en.clip;
-		Host.Frame ();
-		Assert.Same (clip, en.clip);
-		Assert.True (en.isPlaying);
-		Translations.CurrentLanguage = LanguageCode.AR;
-		AudioSource plain = Sound (ControlAudioVolume.AudioType.SFX);
-		clip = plain.clip;
-		ControlAudioVolume c = plain.GetComponent<ControlAudioVolume> ();
-		c.changePitch = true;
-		c.minPitch = 0.8f;
-		c.maxPitch = 1.2f;
-		Time.timeScale = 0.5f;
-		Host.Frame ();
-		Assert.Same (clip, plain.clip);
-		Assert.Equal (0.8f, plain.pitch, 4);
-		Assert.Equal (1f, en.pitch, 4);
-		Time.timeScale = 2;
-		Host.Frame ();
-		Assert.Equal (1.2f, plain.pitch, 4);
-	}
-
-	static void ResetTunning ()
-	{
-		typeof (ComponentTunningList).GetField ("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
-	}
-
 	static AudioSource Engine ()
 	{
 		GameObject engine = new GameObject ("Engine");
@@ -175,7 +159,6 @@ public class ConfigTests : GameTest
 	[Fact]
 	public void TunningEntryFromTheAssetFindsItsComponentAndReadsAndWritesAFloat ()
 	{
-		ResetTunning ();
 		ComponentTunningList asset = (ComponentTunningList)ScriptableObject.CreateInstance (typeof (ComponentTunningList));
 		asset.objectsComponents.Add (new Entry ("UnityEngine.AudioSource", "Car/Engine"));
 		Host.StoreAsset ("componentTunningList", asset);
@@ -198,7 +181,6 @@ public class ConfigTests : GameTest
 	[Fact]
 	public void TunningPairsAreListedOnceAndUnaddedPropertiesOrMissingObjectsGiveZero ()
 	{
-		ResetTunning ();
 		Assert.Empty (ComponentTunningList.Instance.objectsComponents);
 		Assert.Equal (-1, ComponentTunningList.getObjectComponent ("AudioSource", "Car/Engine"));
 		Assert.Equal (0, ComponentTunningList.setObjectComponent ("AudioSource", "Car/Engine"));

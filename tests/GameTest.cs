@@ -1,6 +1,7 @@
 // Test base: every test starts from an empty engine, servers and game statics, as after a fresh start.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +11,8 @@ public abstract class GameTest : IDisposable
 {
 	// Every log line of the test, as "Type: text".
 	protected readonly List<string> logs = new List<string> ();
+	protected MainMenuScene scene;
+	protected ChatManager bob;
 
 	protected GameTest ()
 	{
@@ -37,10 +40,12 @@ public abstract class GameTest : IDisposable
 		Translations.CurrentLanguage = LanguageCode.EN;
 		ToggleUnlockButton.OnInAppVerificationComplete = null;
 		NetworkRigidbody.all.Clear ();
+		NumberPlateSetter.player_Area_plate = NumberPlateSetter.player_code_plate = NumberPlateSetter.player_number_plate = "";
+		typeof (ComponentTunningList).GetField ("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
 		Application.RegisterLogCallback ((text, trace, type) => { lock (logs) logs.Add (type + ": " + text); });
 	}
 
-	public virtual void Dispose ()
+	public void Dispose ()
 	{
 		GameWebServer.Stop ();
 	}
@@ -59,8 +64,43 @@ public abstract class GameTest : IDisposable
 		if (country != null)
 			PlayerPrefs.SetString ("Country", country);
 		Social.localUser.authenticated = true;
-		MainMenuScene scene = MainMenuScene.Build ();
+		scene = MainMenuScene.Build ();
 		Assert.True (scene.WaitForChat ());
 		return scene;
+	}
+
+	// MainMenu with a second chat user "bob": his manager is off the loop and runs, as him, in Pump.
+	protected MainMenuScene MainMenuWithBob ()
+	{
+		MainMenu ();
+		bob = MainMenuScene.Go ("Bob").AddComponent<ChatManager> ();
+		bob.enabled = false;
+		bob.gameObject.SetActive (false);
+		ChatManager.Instance = scene.chatManager;
+		As ("bob", bob.Init);
+		Pump ();
+		return scene;
+	}
+
+	// The prefs hold one user: ConfigFile.UserId and the player name are read at each access. Bob's
+	// name is his id: chat replies go to the name a request came from.
+	protected static void As (string id, Action act)
+	{
+		PlayerPrefs.SetString ("UserId", id);
+		PlayerPrefs.SetString ("playerName", id == "me" ? "Player" : id);
+		act ();
+		PlayerPrefs.SetString ("UserId", "me");
+		PlayerPrefs.SetString ("playerName", "Player");
+	}
+
+	protected void Pump ()
+	{
+		As ("bob", () => { for (int i = 0; i < 8; i++) bob.Update (); });
+		Settle (0.1f);
+	}
+
+	protected void Settle (float seconds)
+	{
+		MainMenuScene.Settle (seconds, scene.chatManager, bob);
 	}
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
@@ -37,14 +36,10 @@ public class InboxTests : GameTest
 		Host.Run (0.1f);
 	}
 
-	// The private chat's rows, top to bottom, as "name : text".
+	// The private chat's rows, top to bottom.
 	string Rows ()
 	{
-		List<string> rows = new List<string> ();
-		foreach (ChatIcon row in s.inboxChat.chatView.children)
-			if (row.currentChatMessage != null && row.transform.localScale.y != 0)
-				rows.Add (Regex.Replace (row.Currect.messageName.text + " " + row.Currect.messageText.text, @"\[[0-9A-Fa-f#-]*\]", "").Trim ());
-		return string.Join ("|", rows);
+		return string.Join ("|", s.Rows (s.inboxChat.chatView));
 	}
 
 	static List<Transform> Items (Component page)
@@ -166,14 +161,14 @@ public class InboxTests : GameTest
 		Host.Run (0.1f);
 		Assert.True (s.inboxManager.notificationIcon.activeSelf);
 		Click (Items (s.inbox.inbox)[0]);
-		Assert.Equal ("Bob : hi|Player : yo", Rows ());
+		Assert.Equal ("Bob : hi (now)|Player : yo (now)", Rows ());
 		Assert.False (s.inboxManager.notificationIcon.activeSelf);
 		s.inboxChat.userInput.text = " hey\nthere ";
 		Click (s.inboxChat.sendButton);
 		IMServer.SendMessage ("bob", "me", "sure");
 		IMServer.SendMessage ("carol", "me", "psst");
 		Host.Run (0.1f);
-		Assert.Equal ("Bob : sure|Player : hey there|Bob : hi|Player : yo", Rows ());
+		Assert.Equal ("Bob : sure (now)|Player : hey there (now)|Bob : hi (now)|Player : yo (now)", Rows ());
 		Assert.Equal ("hey there", IMServer.Messages ("bob")[2].Text);
 		Click (s.inboxChat, "OnClose");
 		Assert.False (s.inboxChat.gameObject.activeSelf);
@@ -200,10 +195,10 @@ public class InboxTests : GameTest
 		Menu ();
 		Chat ();
 		List<IMMessage> msgs = new List<IMMessage> ();
-		foreach (string t in new[] { "3", "1", "2" })
-			msgs.Add (new IMMessage { userID = "bob", to = "me", name = "Bob", message = "m" + t, time = t + "000" });
+		foreach (int t in new[] { 3, 1, 2 })
+			msgs.Add (new IMMessage { userID = "bob", to = "me", name = "Bob", message = "m" + t, time = ((InboxManager.ServerTimeInSeconds - 3600 * (4 - t)) * 1000).ToString () });
 		s.inboxChat.LoadChat (s.inboxManager.GetFriendById ("bob"), msgs);
-		Assert.Equal ("Bob : m3|Bob : m2|Bob : m1", Rows ());
+		Assert.Equal ("Bob : m3 (1 h)|Bob : m2 (2 h)|Bob : m1 (3 h)", Rows ());
 		Assert.Equal ("m3", msgs[0].message);
 	}
 
@@ -221,7 +216,7 @@ public class InboxTests : GameTest
 		Assert.Equal ("", Rows ());
 		IMServer.SendMessage ("carol", "me", "yo");
 		Host.Run (0.1f);
-		Assert.Equal ("Carol : yo", Rows ());
+		Assert.Equal ("Carol : yo (now)", Rows ());
 	}
 
 	[Fact]

@@ -100,11 +100,18 @@ public static class IMServer
 		/// </summary>
 		public void Close ()
 		{
-			if (!IsOpen) {
-				return;
+			if (IsOpen) {
+				answers.Clear ();
+				Drop ();
 			}
+		}
+
+		/// <summary>
+		/// Nothing more is sent on this connection; if it is still the user's, he goes offline.
+		/// </summary>
+		internal void Drop ()
+		{
 			IsOpen = false;
-			answers.Clear ();
 			User u;
 			if (users.TryGetValue (userId, out u) && u.connection == this) {
 				u.connection = null;
@@ -153,31 +160,12 @@ public static class IMServer
 	}
 
 	/// <summary>
-	/// The server clock in ms; each call gives a later time than the one before.
-	/// </summary>
-	public static long Now ()
-	{
-		lastTime = Math.Max (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds (), lastTime + 1);
-		return lastTime;
-	}
-
-	/// <summary>
 	/// Registers a user (or renames one) without connecting him.
 	/// </summary>
 	public static void AddUser (string id, string name, bool online = false)
 	{
 		GetUser (id, name).name = name;
 		SetOnline (id, online);
-	}
-
-	public static void SetOnline (string id, bool online)
-	{
-		User u = GetUser (id, null);
-		u.online = online;
-		foreach (User owner in Owners (id)) {
-			Friend f = ToFriend (owner, id);
-			Push (owner, l => l.OnFriends (new List<Friend> { f }));
-		}
 	}
 
 	/// <summary>
@@ -196,15 +184,11 @@ public static class IMServer
 	/// </summary>
 	public static void Disconnect (string id)
 	{
-		User u = GetUser (id, null);
-		Connection c = u.connection;
-		if (c == null) {
-			return;
+		Connection c = GetUser (id, null).connection;
+		if (c != null) {
+			c.answers.Enqueue (() => c.listener.OnSocketError (string.Empty));
+			c.Drop ();
 		}
-		c.answers.Enqueue (() => c.listener.OnSocketError (string.Empty));
-		c.IsOpen = false;
-		u.connection = null;
-		SetOnline (id, false);
 	}
 
 	/// <summary>
@@ -214,7 +198,7 @@ public static class IMServer
 	{
 		News n = new News { Id = posts.Count + 1, Title = title, Text = text, Time = Now () };
 		posts.Add (new Post { news = n, to = to });
-		foreach (User u in new List<User> (users.Values)) {
+		foreach (User u in users.Values) {
 			if (to == null || to == u.id) {
 				News copy = Copy (n, u);
 				Push (u, l => l.OnNews (new List<News> { copy }));
@@ -385,6 +369,23 @@ public static class IMServer
 	}
 
 	// ------------------------ :: inside :: --------------------------
+
+	/// <summary>
+	/// The server clock in ms; each call gives a later time than the one before.
+	/// </summary>
+	static long Now ()
+	{
+		lastTime = Math.Max (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds (), lastTime + 1);
+		return lastTime;
+	}
+
+	static void SetOnline (string id, bool online)
+	{
+		GetUser (id, null).online = online;
+		foreach (User owner in Owners (id)) {
+			Tell (owner, id);
+		}
+	}
 
 	static User GetUser (string id, string name)
 	{

@@ -14,25 +14,21 @@ public class UIScrollBar : MonoBehaviour
 	// Both values are held to 0..1.
 	public float scrollValue {
 		get { return mScroll; }
-		set {
-			float val = Mathf.Clamp01 (value);
-			if (mScroll != val) {
-				mScroll = val;
-				if (onChange != null)
-					onChange (this);
-			}
-		}
+		set { Change (ref mScroll, value); }
 	}
 
 	public float barSize {
 		get { return mSize; }
-		set {
-			float val = Mathf.Clamp01 (value);
-			if (mSize != val) {
-				mSize = val;
-				if (onChange != null)
-					onChange (this);
-			}
+		set { Change (ref mSize, value); }
+	}
+
+	void Change (ref float field, float value)
+	{
+		float val = Mathf.Clamp01 (value);
+		if (field != val) {
+			field = val;
+			if (onChange != null)
+				onChange (this);
 		}
 	}
 }

@@ -44,11 +44,7 @@ namespace ExitGames.Client.Photon.Chat
 	public static class ChatUserStatus
 	{
 		public const int Offline = 0;
-		public const int Invisible = 1;
 		public const int Online = 2;
-		public const int Away = 3;
-		public const int DND = 4;
-		public const int LFG = 5;
 		public const int Playing = 6;
 
 		public static string GetString (int status)
@@ -56,16 +52,8 @@ namespace ExitGames.Client.Photon.Chat
 			switch (status) {
 			case Offline:
 				return "Offline";
-			case Invisible:
-				return "Invisible";
 			case Online:
 				return "Online";
-			case Away:
-				return "Away";
-			case DND:
-				return "DND";
-			case LFG:
-				return "LFG";
 			case Playing:
 				return "Playing";
 			}
@@ -82,8 +70,6 @@ namespace ExitGames.Client.Photon.Chat
 		public readonly string Name;
 		public readonly List<string> Senders = new List<string> ();
 		public readonly List<object> Messages = new List<object> ();
-
-		public bool IsPrivate { get; internal set; }
 
 		public ChatChannel (string name)
 		{
@@ -332,7 +318,6 @@ namespace ExitGames.Client.Photon.Chat
 			ChatChannel channel;
 			if (!PrivateChannels.TryGetValue (channelName, out channel)) {
 				channel = new ChatChannel (channelName);
-				channel.IsPrivate = true;
 				PrivateChannels.Add (channelName, channel);
 			}
 			channel.Add (sender, message);
@@ -381,13 +366,14 @@ namespace ExitGames.Client.Photon.Chat
 		/// </summary>
 		internal static void Join (ChatClient client)
 		{
+			if (client.UserId == null) {
+				return;
+			}
 			ChatClient old;
-			if (client.UserId != null && clients.TryGetValue (client.UserId, out old) && old != client) {
+			if (clients.TryGetValue (client.UserId, out old) && old != client) {
 				old.Disconnect ();
 			}
-			if (client.UserId != null) {
-				clients [client.UserId] = client;
-			}
+			clients [client.UserId] = client;
 		}
 
 		/// <summary>
@@ -407,7 +393,7 @@ namespace ExitGames.Client.Photon.Chat
 			Status old;
 			if (statuses.TryGetValue (client.UserId, out old)) {
 				statuses.Remove (client.UserId);
-				if (Shown (old.status) != ChatUserStatus.Offline) {
+				if (old.status != ChatUserStatus.Offline) {
 					TellWatchers (client.UserId, ChatUserStatus.Offline, false, null);
 				}
 			}
@@ -492,7 +478,6 @@ namespace ExitGames.Client.Photon.Chat
 
 		/// <summary>
 		/// Stores a user's status (and message unless skipped) and tells everyone who added him.
-		/// An invisible user is shown offline.
 		/// </summary>
 		internal static void SetStatus (ChatClient client, int status, bool skipMessage, object message)
 		{
@@ -509,11 +494,8 @@ namespace ExitGames.Client.Photon.Chat
 				entry.wire = Protocol.ToWire (message);
 				entry.hasMessage = true;
 			}
-			if (Shown (status) == ChatUserStatus.Offline) {
-				TellWatchers (client.UserId, ChatUserStatus.Offline, false, null);
-			} else {
-				TellWatchers (client.UserId, status, !skipMessage, skipMessage ? null : entry.wire);
-			}
+			bool gotMessage = !skipMessage && status != ChatUserStatus.Offline;
+			TellWatchers (client.UserId, status, gotMessage, gotMessage ? entry.wire : null);
 		}
 
 		/// <summary>
@@ -527,7 +509,7 @@ namespace ExitGames.Client.Photon.Chat
 				}
 				client.friends.Add (friend);
 				Status entry;
-				if (clients.ContainsKey (friend) && statuses.TryGetValue (friend, out entry) && Shown (entry.status) != ChatUserStatus.Offline) {
+				if (clients.ContainsKey (friend) && statuses.TryGetValue (friend, out entry) && entry.status != ChatUserStatus.Offline) {
 					string user = friend;
 					int status = entry.status;
 					bool gotMessage = entry.hasMessage;
@@ -537,11 +519,6 @@ namespace ExitGames.Client.Photon.Chat
 					});
 				}
 			}
-		}
-
-		static int Shown (int status)
-		{
-			return status == ChatUserStatus.Invisible ? ChatUserStatus.Offline : status;
 		}
 
 		static void TellWatchers (string user, int status, bool gotMessage, object wire)

@@ -21,7 +21,6 @@ public static class PhotonNetwork
 	static PeerState state = PeerState.PeerCreated;
 	static PhotonPlayer localPlayer = new PhotonPlayer (-1);
 	static Room currentRoom;
-	static short levelPrefix;
 	static readonly List<GameObject> instantiated = new List<GameObject> ();
 
 	public static bool connected {
@@ -67,7 +66,7 @@ public static class PhotonNetwork
 	}
 
 	public static bool isMasterClient {
-		get { return currentRoom != null && masterClient == localPlayer; }
+		get { return masterClient == localPlayer; }
 	}
 
 	public static string playerName {
@@ -105,14 +104,7 @@ public static class PhotonNetwork
 	/// </summary>
 	public static RoomInfo[] GetRoomList ()
 	{
-		if (!connected) {
-			return new RoomInfo[0];
-		}
-		RoomInfo[] list = new RoomInfo[PhotonServer.rooms.Count];
-		for (int i = 0; i < list.Length; i++) {
-			list [i] = PhotonServer.rooms [i];
-		}
-		return list;
+		return connected ? new List<RoomInfo> (PhotonServer.rooms).ToArray () : new RoomInfo[0];
 	}
 
 	/// <summary>
@@ -206,13 +198,16 @@ public static class PhotonNetwork
 			view.group = group;
 		}
 		instantiated.Add (go);
-		go.SendMessage ("OnPhotonInstantiate", new PhotonMessageInfo (localPlayer, (int)(time * 1000), views [0]), SendMessageOptions.DontRequireReceiver);
+		go.SendMessage ("OnPhotonInstantiate", new PhotonMessageInfo (), SendMessageOptions.DontRequireReceiver);
 		return go;
 	}
 
+	/// <summary>
+	/// The prefix tags the network messages sent from then on; no messages pass between clients of the
+	/// in-process lobby, so there is nothing to tag.
+	/// </summary>
 	public static void SetLevelPrefix (short prefix)
 	{
-		levelPrefix = prefix;
 	}
 
 	// ---- what runs on later frames ----
@@ -253,7 +248,6 @@ public static class PhotonNetwork
 		state = PeerState.PeerCreated;
 		localPlayer = new PhotonPlayer (-1);
 		currentRoom = null;
-		levelPrefix = 0;
 	}
 }
 

@@ -93,23 +93,9 @@ public class PhotonStream
 	}
 }
 
+/// <summary>
+/// What comes with a network message; the scripts only take it as a parameter.
+/// </summary>
 public class PhotonMessageInfo
 {
-	public readonly PhotonPlayer sender;
-	public readonly PhotonView photonView;
-	readonly int timeInt;
-
-	public PhotonMessageInfo (PhotonPlayer player, int timestamp, PhotonView view)
-	{
-		sender = player;
-		timeInt = timestamp;
-		photonView = view;
-	}
-
-	/// <summary>
-	/// Server time in seconds when the message was sent.
-	/// </summary>
-	public double timestamp {
-		get { return timeInt / 1000.0; }
-	}
 }

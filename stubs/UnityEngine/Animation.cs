@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's legacy Animation (the engine can't be had here): the named states
-// and which one is playing; nothing is animated and a state does not end by itself.
+// its clips give; nothing is animated.
 using System;
 using System.Collections.Generic;
 
@@ -19,8 +19,6 @@ namespace UnityEngine
 	public class Animation : Behaviour
 	{
 		List<AnimationState> states = new List<AnimationState> ();
-		[NonSerialized] string playing;
-		[NonSerialized] List<string> queued = new List<string> ();
 
 		// The state of that name, or null.
 		public AnimationState this[string name] {
@@ -43,36 +41,15 @@ namespace UnityEngine
 			s.clip = clip;
 		}
 
-		// Plays that state from now on (dropping the queue); false when there is no such state.
-		public bool Play (string animation)
-		{
-			if (this[animation] == null)
-				return false;
-			playing = animation;
-			queued.Clear ();
-			return true;
-		}
-
+		// Nothing is animated: there is nothing to fade.
 		public void CrossFade (string animation, float fadeLength)
 		{
-			Play (animation);
 		}
 
-		// Plays it after those before it; at once when nothing plays.
+		// The state of that name, or null.
 		public AnimationState CrossFadeQueued (string animation, float fadeLength)
 		{
-			AnimationState s = this[animation];
-			if (s == null)
-				return null;
-			if (playing == null)
-				playing = animation;
-			else
-				queued.Add (animation);
-			return s;
-		}
-
-		public bool isPlaying {
-			get { return playing != null; }
+			return this[animation];
 		}
 	}
 }

@@ -7,10 +7,8 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
 		OSXPlayer = 1,
 		WindowsPlayer = 2,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
 		LinuxPlayer = 13
@@ -22,14 +20,9 @@ namespace UnityEngine
 
 		static readonly List<LogCallback> handlers = new List<LogCallback> ();
 		internal static string levelName = "";
-		internal static int level;
 
 		public static string loadedLevelName {
 			get { return levelName; }
-		}
-
-		public static int loadedLevel {
-			get { return level; }
 		}
 
 		// Same as Host.LoadLevel: at once.
@@ -85,16 +78,12 @@ namespace UnityEngine
 		{
 			RegisterLogCallback (null);
 			levelName = "";
-			level = 0;
 			runInBackground = false;
 		}
 	}
 
 	public enum DeviceType
 	{
-		Unknown = 0,
-		Handheld = 1,
-		Console = 2,
 		Desktop = 3
 	}
 

@@ -9,30 +9,15 @@ namespace UnityEngine
 	{
 	}
 
-	// AddComponent adds the named components first when the object lacks them.
+	// AddComponent adds the named component first when the object lacks it.
 	[AttributeUsage (AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0;
-		public Type m_Type1;
-		public Type m_Type2;
+		internal readonly Type required;
 
 		public RequireComponent (Type requiredComponent)
 		{
-			m_Type0 = requiredComponent;
-		}
-
-		public RequireComponent (Type requiredComponent, Type requiredComponent2)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent (Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-			m_Type2 = requiredComponent3;
+			required = requiredComponent;
 		}
 	}
 

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public AudioClip clip;
 		public bool playOnAwake = true;
-		public bool loop;
 		[NonSerialized] bool playing;
 
 		public bool isPlaying {

@@ -7,20 +7,20 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		// Vertical field of view in degrees, and the screen size in pixels.
-		public float fieldOfView = 60f;
-		public int pixelWidth = 1024;
-		public int pixelHeight = 768;
+		const float fieldOfView = 60f;
+		const int pixelWidth = 1024;
+		const int pixelHeight = 768;
 
-		// The first enabled camera of an active object tagged or named "MainCamera", else the first
-		// enabled one.
+		// The first enabled camera of an active object named "MainCamera" (the engine goes by a tag of
+		// that name; there are no tags here), else the first enabled one.
 		public static Camera main {
 			get {
 				Camera first = null;
 				foreach (Component c in Engine.components) {
 					Camera cam = c as Camera;
-					if ((object) cam == null || cam.destroyed || !cam.m_Enabled || !cam.go.activeInHierarchy || !cam.go.InScene ())
+					if ((object) cam == null || cam.destroyed || !cam.m_Enabled || !cam.go.Live)
 						continue;
-					if (cam.go.tag == "MainCamera" || cam.go.name == "MainCamera")
+					if (cam.go.name == "MainCamera")
 						return cam;
 					if (first == null)
 						first = cam;

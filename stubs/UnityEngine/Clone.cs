@@ -42,7 +42,6 @@ namespace UnityEngine
 			GameObject dst = new GameObject (src.name);
 			dst.m_Active = src.m_Active;
 			dst.layer = src.layer;
-			dst.tag = src.tag;
 			map[src] = dst;
 			Transform st = src.transform, dt = dst.transform;
 			map[st] = dt;

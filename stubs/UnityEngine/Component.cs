@@ -27,27 +27,26 @@ namespace UnityEngine
 			}
 		}
 
-		public Component GetComponent (Type type) { return go.GetComponent (type); }
 		public T GetComponent<T> () { return go.GetComponent<T> (); }
 		public Component GetComponent (string type) { return go.GetComponent (type); }
 		public T[] GetComponents<T> () { return go.GetComponents<T> (); }
 		public T GetComponentInChildren<T> () { return go.GetComponentInChildren<T> (); }
-		public T[] GetComponentsInChildren<T> (bool includeInactive = false) { return go.GetComponentsInChildren<T> (includeInactive); }
+		public T[] GetComponentsInChildren<T> () { return go.GetComponentsInChildren<T> (); }
 
-		public Collider collider { get { return go.collider; } }
-		public Renderer renderer { get { return go.renderer; } }
-		public Rigidbody rigidbody { get { return go.rigidbody; } }
-		public AudioSource audio { get { return go.audio; } }
-		public Animation animation { get { return go.animation; } }
+		public Collider collider { get { return go.GetComponent<Collider> (); } }
+		public Renderer renderer { get { return go.GetComponent<Renderer> (); } }
+		public Rigidbody rigidbody { get { return go.GetComponent<Rigidbody> (); } }
+		public AudioSource audio { get { return go.GetComponent<AudioSource> (); } }
+		public Animation animation { get { return go.GetComponent<Animation> (); } }
 
 		public void SendMessage (string methodName) { go.SendMessage (methodName); }
 		public void SendMessage (string methodName, object value) { go.SendMessage (methodName, value); }
-		public void SendMessage (string methodName, object value, SendMessageOptions options) { go.SendMessage (methodName, value, options); }
-		public void SendMessage (string methodName, SendMessageOptions options) { go.SendMessage (methodName, options); }
-		public void SendMessageUpwards (string methodName) { go.SendMessageUpwards (methodName); }
-		public void SendMessageUpwards (string methodName, object value) { go.SendMessageUpwards (methodName, value); }
-		public void SendMessageUpwards (string methodName, object value, SendMessageOptions options) { go.SendMessageUpwards (methodName, value, options); }
-		public void SendMessageUpwards (string methodName, SendMessageOptions options) { go.SendMessageUpwards (methodName, options); }
+
+		// The same on this object and every ancestor.
+		public void SendMessageUpwards (string methodName)
+		{
+			go.Send (methodName, null, false, SendMessageOptions.RequireReceiver, true);
+		}
 	}
 
 	// A component that can be switched on and off: OnEnable / OnDisable follow enabled and the activity

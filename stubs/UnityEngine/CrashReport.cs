@@ -31,14 +31,6 @@ namespace UnityEngine
 			}
 		}
 
-		// The newest, or null.
-		public static CrashReport lastReport {
-			get {
-				lock (list)
-					return list.Count > 0 ? list[list.Count - 1] : null;
-			}
-		}
-
 		public void Remove ()
 		{
 			lock (list)

@@ -13,7 +13,6 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error = 0,
-		Assert = 1,
 		Warning = 2,
 		Log = 3,
 		Exception = 4
@@ -31,19 +30,12 @@ namespace UnityEngine
 		static bool inCallback;
 
 		public static void Log (object message) { Write (LogType.Log, message); }
-		public static void Log (object message, Object context) { Write (LogType.Log, message); }
 		public static void LogWarning (object message) { Write (LogType.Warning, message); }
-		public static void LogWarning (object message, Object context) { Write (LogType.Warning, message); }
 		public static void LogError (object message) { Write (LogType.Error, message); }
 		public static void LogError (object message, Object context) { Write (LogType.Error, message); }
 
 		// Condition "<ExceptionType>: <message>", the exception's own stack trace.
 		public static void LogException (Exception exception)
-		{
-			LogException (exception, null);
-		}
-
-		public static void LogException (Exception exception, Object context)
 		{
 			Emit (LogType.Exception, exception.GetType ().Name + ": " + exception.Message, Trace (new StackTrace (exception, false)));
 		}

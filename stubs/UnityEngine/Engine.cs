@@ -64,14 +64,13 @@ namespace UnityEngine
 		{
 			if (c.destroyed || c.dying || c.go == null)
 				return;
-			GameObject go = c.go;
-			bool active = go.activeInHierarchy && go.InScene ();
+			bool active = c.go.Live;
 			if (active && !c.awoken) {
 				c.awoken = true;
 				Messages.Send (c, "Awake");
 				if (c.destroyed || c.dying)
 					return;
-				active = go.activeInHierarchy && go.InScene ();
+				active = c.go.Live;
 			}
 			Behaviour b = c as Behaviour;
 			if (b != null) {
@@ -151,7 +150,7 @@ namespace UnityEngine
 		internal static Object FindObjectOfType (Type type)
 		{
 			foreach (Component c in components)
-				if (!c.destroyed && type.IsInstanceOfType (c) && c.go.activeInHierarchy && c.go.InScene ())
+				if (!c.destroyed && type.IsInstanceOfType (c) && c.go.Live)
 					return c;
 			return null;
 		}
@@ -161,7 +160,7 @@ namespace UnityEngine
 			bool rooted = path.StartsWith ("/");
 			string[] parts = path.TrimStart ('/').Split ('/');
 			foreach (GameObject g in objects) {
-				if (!g.activeInHierarchy || !g.InScene ())
+				if (!g.Live)
 					continue;
 				Transform t = g.transform;
 				bool ok = true;
@@ -178,7 +177,7 @@ namespace UnityEngine
 
 		static bool Alive (MonoBehaviour mb)
 		{
-			return !mb.destroyed && mb.go != null && mb.go.activeInHierarchy && mb.go.InScene ();
+			return !mb.destroyed && mb.go != null && mb.go.Live;
 		}
 
 		internal static Coroutine StartRoutine (MonoBehaviour owner, IEnumerator routine, string method)
@@ -205,7 +204,7 @@ namespace UnityEngine
 				more = co.routine.MoveNext ();
 			} catch (Exception e) {
 				co.done = true;
-				Debug.LogException (e, co.owner);
+				Debug.LogException (e);
 				return;
 			}
 			if (!more) {
@@ -224,9 +223,15 @@ namespace UnityEngine
 				co.waitOn = StartRoutine (co.owner, (IEnumerator) y, null);
 		}
 
+		// A later frame than the one given, and that game time reached.
+		static bool Due (int frame, double at)
+		{
+			return Time.frames > frame && Time.now + 1e-6 >= at;
+		}
+
 		static bool Ready (Coroutine co)
 		{
-			if (Time.frames <= co.waitFrame || Time.now + 1e-6 < co.waitUntil)
+			if (!Due (co.waitFrame, co.waitUntil))
 				return false;
 			Coroutine inner = co.waitOn as Coroutine;
 			if (inner != null)
@@ -237,10 +242,11 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static void StopRoutines (MonoBehaviour mb)
+		// The script's coroutines, or those of them that match.
+		internal static void StopRoutines (MonoBehaviour mb, Func<Coroutine, bool> match = null)
 		{
 			foreach (Coroutine c in routines)
-				if (c.owner == (object) mb)
+				if (c.owner == (object) mb && (match == null || match (c)))
 					c.done = true;
 		}
 
@@ -262,7 +268,7 @@ namespace UnityEngine
 		internal static void RunInvokes ()
 		{
 			foreach (Invocation inv in invokes.ToArray ()) {
-				if (Time.frames <= inv.frame || Time.now + 1e-6 < inv.at)
+				if (!Due (inv.frame, inv.at))
 					continue;
 				invokes.Remove (inv);
 				if (inv.owner.destroyed)
@@ -298,7 +304,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in components.ToArray ()) {
 				Rigidbody rb = c as Rigidbody;
-				if ((object) rb != null && !rb.destroyed && rb.go.activeInHierarchy && rb.go.InScene ())
+				if ((object) rb != null && !rb.destroyed && rb.go.Live)
 					rb.Step (dt);
 			}
 		}
@@ -385,9 +391,9 @@ namespace UnityEngine
 				if (routine != null && (object) mb != null)
 					mb.StartCoroutine (routine);
 			} catch (TargetInvocationException e) {
-				Debug.LogException (e.InnerException ?? e, target);
+				Debug.LogException (e.InnerException ?? e);
 			} catch (Exception e) {
-				Debug.LogException (e, target);
+				Debug.LogException (e);
 			}
 			return true;
 		}

@@ -20,11 +20,6 @@ namespace UnityEngine
 		internal bool keepOnLoad;  // DontDestroyOnLoad
 
 		public int layer;
-		public string tag = "Untagged";
-
-		public GameObject () : this ("New Game Object")
-		{
-		}
 
 		public GameObject (string name)
 		{
@@ -68,6 +63,11 @@ namespace UnityEngine
 			get { return m_Active && (m_Transform.par == null || m_Transform.par.gameObject.activeInHierarchy); }
 		}
 
+		// Active and in the scene: what gets messages, runs and is found.
+		internal bool Live {
+			get { return activeInHierarchy && InScene (); }
+		}
+
 		public void SetActive (bool value)
 		{
 			if (m_Active == value)
@@ -93,9 +93,8 @@ namespace UnityEngine
 		public Component AddComponent (Type componentType)
 		{
 			foreach (RequireComponent rc in componentType.GetCustomAttributes (typeof (RequireComponent), true))
-				foreach (Type need in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (need != null && GetComponent (need) == null)
-						AddComponent (need);
+				if (GetComponent (rc.required) == null)
+					AddComponent (rc.required);
 			Component c = (Component) Activator.CreateInstance (componentType, true);
 			Attach (c);
 			Engine.Refresh (c);
@@ -147,20 +146,17 @@ namespace UnityEngine
 			return default (T);
 		}
 
-		public T[] GetComponentsInChildren<T> (bool includeInactive = false)
+		public T[] GetComponentsInChildren<T> ()
 		{
 			List<T> list = new List<T> ();
 			foreach (GameObject g in Engine.Tree (this))
-				if (includeInactive || g.activeInHierarchy)
+				if (g.activeInHierarchy)
 					list.AddRange (g.GetComponents<T> ());
 			return list.ToArray ();
 		}
 
 		public Collider collider { get { return GetComponent<Collider> (); } }
 		public Renderer renderer { get { return GetComponent<Renderer> (); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody> (); } }
-		public AudioSource audio { get { return GetComponent<AudioSource> (); } }
-		public Animation animation { get { return GetComponent<Animation> (); } }
 
 		// Calls the method of that name (any visibility, 0 or 1 parameter) on every script of this
 		// object; inactive objects get nothing. Without a receiver an error is logged unless
@@ -185,28 +181,8 @@ namespace UnityEngine
 			Send (methodName, null, false, options, false);
 		}
 
-		// The same on this object and every ancestor.
-		public void SendMessageUpwards (string methodName)
-		{
-			Send (methodName, null, false, SendMessageOptions.RequireReceiver, true);
-		}
-
-		public void SendMessageUpwards (string methodName, object value)
-		{
-			Send (methodName, value, true, SendMessageOptions.RequireReceiver, true);
-		}
-
-		public void SendMessageUpwards (string methodName, object value, SendMessageOptions options)
-		{
-			Send (methodName, value, true, options, true);
-		}
-
-		public void SendMessageUpwards (string methodName, SendMessageOptions options)
-		{
-			Send (methodName, null, false, options, true);
-		}
-
-		void Send (string methodName, object value, bool hasArg, SendMessageOptions options, bool upwards)
+		// upwards: on this object and every ancestor (Component.SendMessageUpwards).
+		internal void Send (string methodName, object value, bool hasArg, SendMessageOptions options, bool upwards)
 		{
 			bool received = false;
 			for (Transform t = m_Transform; t != null; t = upwards ? t.par : null)

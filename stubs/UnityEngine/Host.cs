@@ -59,8 +59,8 @@ namespace UnityEngine
 		}
 
 		// At once: destroys every root object not kept with DontDestroyOnLoad, sets
-		// Application.loadedLevelName / loadedLevel (levels are numbered in the order first loaded,
-		// from 0), restarts timeSinceLevelLoad and sends OnLevelWasLoaded(level) to the scripts left.
+		// Application.loadedLevelName, restarts timeSinceLevelLoad and sends OnLevelWasLoaded(level) to
+		// the scripts left (levels are numbered in the order first loaded, from 0).
 		public static void LoadLevel (string name)
 		{
 			foreach (GameObject g in Engine.objects.ToArray ())
@@ -72,10 +72,9 @@ namespace UnityEngine
 				level = Engine.levels.Count - 1;
 			}
 			Application.levelName = name;
-			Application.level = level;
 			Time.levelStart = Time.now;
 			foreach (Component c in Engine.components.ToArray ())
-				if (c is MonoBehaviour && !c.destroyed && c.go.activeInHierarchy && c.go.InScene ())
+				if (c is MonoBehaviour && !c.destroyed && c.go.Live)
 					Messages.Call (c, "OnLevelWasLoaded", level, true, true);
 		}
 
@@ -109,7 +108,7 @@ namespace UnityEngine
 		public static void Broadcast (string method, object arg = null)
 		{
 			foreach (GameObject g in Engine.objects.ToArray ())
-				if (!g.destroyed && g.InScene ())
+				if (g.InScene ())
 					g.Deliver (method, arg, arg != null);
 		}
 

@@ -48,7 +48,6 @@ namespace UnityEngine
 		public static Vector3 one { get { return new Vector3 (1, 1, 1); } }
 		public static Vector3 up { get { return new Vector3 (0, 1, 0); } }
 		public static Vector3 right { get { return new Vector3 (1, 0, 0); } }
-		public static Vector3 forward { get { return new Vector3 (0, 0, 1); } }
 
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public float magnitude { get { return (float) Math.Sqrt (x * x + y * y + z * z); } }
@@ -102,12 +101,7 @@ namespace UnityEngine
 		public static Vector3 operator - (Vector3 a, Vector3 b) { return new Vector3 (a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator - (Vector3 a) { return new Vector3 (-a.x, -a.y, -a.z); }
 		public static Vector3 operator * (Vector3 a, float d) { return new Vector3 (a.x * d, a.y * d, a.z * d); }
-		public static Vector3 operator * (float d, Vector3 a) { return new Vector3 (a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator / (Vector3 a, float d) { return new Vector3 (a.x / d, a.y / d, a.z / d); }
-
-		// Equal when closer than 1e-5, as in the engine.
-		public static bool operator == (Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
-		public static bool operator != (Vector3 a, Vector3 b) { return !(a == b); }
 
 		public override bool Equals (object other)
 		{
@@ -251,11 +245,6 @@ namespace UnityEngine
 			return Normalize (new Quaternion (a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
 		}
 
-		public static Quaternion LookRotation (Vector3 forward)
-		{
-			return LookRotation (forward, Vector3.up);
-		}
-
 		// The rotation whose z axis is forward and whose y axis is as near to up as it can be.
 		public static Quaternion LookRotation (Vector3 forward, Vector3 upwards)
 		{
@@ -306,10 +295,6 @@ namespace UnityEngine
 			Vector3 t = Vector3.Cross (u, v) * 2f;
 			return v + t * q.w + Vector3.Cross (u, t);
 		}
-
-		// Nearly the same quaternion (dot above 0.999999), as in the engine.
-		public static bool operator == (Quaternion a, Quaternion b) { return Dot (a, b) > 0.999999f; }
-		public static bool operator != (Quaternion a, Quaternion b) { return !(a == b); }
 
 		public override bool Equals (object other)
 		{
@@ -447,8 +432,8 @@ namespace UnityEngine
 
 	public struct Ray
 	{
-		Vector3 m_Origin;
-		Vector3 m_Direction;
+		readonly Vector3 m_Origin;
+		readonly Vector3 m_Direction;
 
 		public Ray (Vector3 origin, Vector3 direction)
 		{
@@ -456,7 +441,7 @@ namespace UnityEngine
 			m_Direction = direction.normalized;
 		}
 
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+		public Vector3 origin { get { return m_Origin; } }
+		public Vector3 direction { get { return m_Direction; } }
 	}
 }

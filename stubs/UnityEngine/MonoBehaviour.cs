@@ -5,12 +5,8 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public class YieldInstruction
-	{
-	}
-
 	// Yielded from a coroutine: resumes it once that much game time has passed.
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 
@@ -21,7 +17,7 @@ namespace UnityEngine
 	}
 
 	// A running coroutine; yielding it from another coroutine waits until it ends.
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
@@ -55,16 +51,12 @@ namespace UnityEngine
 		// Stops the coroutines this script started by that method name.
 		public void StopCoroutine (string methodName)
 		{
-			foreach (Coroutine c in Engine.routines)
-				if (c.owner == this && c.method == methodName)
-					c.done = true;
+			Engine.StopRoutines (this, c => c.method == methodName);
 		}
 
 		public void StopCoroutine (IEnumerator routine)
 		{
-			foreach (Coroutine c in Engine.routines)
-				if (c.owner == this && c.routine == routine)
-					c.done = true;
+			Engine.StopRoutines (this, c => c.routine == routine);
 		}
 
 		// Calls the method of that name (no parameters) once time seconds of game time have passed.

@@ -15,43 +15,31 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		internal Collider m_Collider;
-		internal Vector3 m_Point;
 		internal float m_Distance;
 
 		public Collider collider { get { return m_Collider; } }
-		public Vector3 point { get { return m_Point; } }
-		public float distance { get { return m_Distance; } }
-		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
 	}
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2); // all but "Ignore Raycast"
+		const int IgnoreRaycastLayer = 2;
 
+		// The nearest enabled collider of an active object, not on the "Ignore Raycast" layer, that the
+		// ray enters within distance; a ray starting inside a collider does not hit it.
 		public static bool Raycast (Ray ray, out RaycastHit hitInfo, float distance)
 		{
-			return Raycast (ray, out hitInfo, distance, DefaultRaycastLayers);
-		}
-
-		// The nearest enabled collider of an active object on a layer of layerMask that the ray enters
-		// within distance; a ray starting inside a collider does not hit it.
-		public static bool Raycast (Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
-		{
 			hitInfo = new RaycastHit ();
-			Vector3 dir = ray.direction.normalized;
+			Vector3 dir = ray.direction; // a unit vector
 			bool hit = false;
 			foreach (Component c in Engine.components.ToArray ()) {
 				Collider col = c as Collider;
-				if ((object) col == null || col.destroyed || !col.enabled || !col.go.activeInHierarchy || !col.go.InScene ())
-					continue;
-				if ((layerMask & (1 << col.go.layer)) == 0)
+				if ((object) col == null || col.destroyed || !col.enabled || !col.go.Live || col.go.layer == IgnoreRaycastLayer)
 					continue;
 				float d;
 				if (col.Raycast (ray.origin, dir, distance, out d) && (!hit || d < hitInfo.m_Distance)) {
 					hit = true;
 					hitInfo.m_Collider = col;
 					hitInfo.m_Distance = d;
-					hitInfo.m_Point = ray.origin + dir * d;
 				}
 			}
 			return hit;
@@ -70,28 +58,25 @@ namespace UnityEngine
 		}
 	}
 
+	// A unit cube around the object's position, turned and scaled with it.
 	public class BoxCollider : Collider
 	{
-		public Vector3 center = Vector3.zero;
-		public Vector3 size = Vector3.one;
-
 		internal override bool Raycast (Vector3 origin, Vector3 dir, float max, out float distance)
 		{
 			distance = 0;
-			Quaternion inv = Quaternion.Inverse (transform.rotation);
-			Vector3 s = transform.lossyScale;
 			// In the box's own space the ray keeps the same parameter t.
-			Vector3 o = Transform.Div (inv * (origin - transform.position), s) - center;
-			Vector3 d = Transform.Div (inv * dir, s);
-			float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, hs = { size.x / 2, size.y / 2, size.z / 2 };
+			Vector3 o = transform.InverseTransformPoint (origin);
+			Vector3 d = Transform.Div (Quaternion.Inverse (transform.rotation) * dir, transform.lossyScale);
+			float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z };
+			const float h = 0.5f;
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
 			for (int i = 0; i < 3; i++) {
 				if (Math.Abs (ds[i]) < 1e-9f) {
-					if (Math.Abs (os[i]) > hs[i])
+					if (Math.Abs (os[i]) > h)
 						return false;
 					continue;
 				}
-				float t1 = (-hs[i] - os[i]) / ds[i], t2 = (hs[i] - os[i]) / ds[i];
+				float t1 = (-h - os[i]) / ds[i], t2 = (h - os[i]) / ds[i];
 				tmin = Math.Max (tmin, Math.Min (t1, t2));
 				tmax = Math.Min (tmax, Math.Max (t1, t2));
 			}

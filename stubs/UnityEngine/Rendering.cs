@@ -6,16 +6,13 @@ namespace UnityEngine
 {
 	public class Texture : Object
 	{
-		public int width;
-		public int height;
 	}
 
+	// No pixels are held, so the size is not kept.
 	public class Texture2D : Texture
 	{
 		public Texture2D (int width, int height)
 		{
-			this.width = width;
-			this.height = height;
 		}
 	}
 
@@ -54,7 +51,7 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Shader shader;
+		readonly Shader shader;
 		readonly Dictionary<string, object> values = new Dictionary<string, object> ();
 		internal Renderer owner; // the renderer this is the own copy of
 
@@ -103,67 +100,36 @@ namespace UnityEngine
 		}
 	}
 
-	// Reading material(s) makes this renderer's own copy of a shared material the first time (named
-	// "<name> (Instance)") and uses it from then on, so the shared one is left unchanged; a material
-	// assigned through material(s) that no renderer owns yet becomes this renderer's own.
+	// One material. Reading material(s) makes this renderer's own copy of a shared material the first
+	// time (named "<name> (Instance)") and uses it from then on, so the shared one is left unchanged; a
+	// material assigned that no renderer owns yet becomes this renderer's own.
 	public class Renderer : Component
 	{
-		Material[] mats = new Material[0];
-
-		public Material sharedMaterial {
-			get { return mats.Length > 0 ? mats[0] : null; }
-			set {
-				if (mats.Length == 0)
-					mats = new Material[1];
-				mats[0] = value;
-			}
-		}
-
-		public Material[] sharedMaterials {
-			get { return (Material[]) mats.Clone (); }
-			set { mats = value == null ? new Material[0] : (Material[]) value.Clone (); }
-		}
+		Material mat;
 
 		public Material material {
 			get {
-				if (mats.Length == 0)
-					return null;
-				mats[0] = Own (mats[0]);
-				return mats[0];
+				if (mat != null && mat.owner != this) {
+					Material copy = new Material (mat);
+					copy.name = mat.name + " (Instance)";
+					copy.owner = this;
+					mat = copy;
+				}
+				return mat;
 			}
 			set {
-				sharedMaterial = value;
-				Claim (value);
+				mat = value;
+				if (value != null && value.owner == null)
+					value.owner = this;
 			}
 		}
 
+		// The material alone, or none.
 		public Material[] materials {
 			get {
-				for (int i = 0; i < mats.Length; i++)
-					mats[i] = Own (mats[i]);
-				return (Material[]) mats.Clone ();
+				Material m = material;
+				return m != null ? new Material[] { m } : new Material[0];
 			}
-			set {
-				sharedMaterials = value;
-				foreach (Material m in mats)
-					Claim (m);
-			}
-		}
-
-		Material Own (Material m)
-		{
-			if (m == null || m.owner == this)
-				return m;
-			Material copy = new Material (m);
-			copy.name = m.name + " (Instance)";
-			copy.owner = this;
-			return copy;
-		}
-
-		void Claim (Material m)
-		{
-			if (m != null && m.owner == null)
-				m.owner = this;
 		}
 	}
 

@@ -18,12 +18,16 @@ namespace UnityEngine
 
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 
+		static double Now {
+			get { return inFixed ? fixedNow : now; }
+		}
+
 		public static float time {
-			get { return (float) (inFixed ? fixedNow : now); }
+			get { return (float) Now; }
 		}
 
 		public static float timeSinceLevelLoad {
-			get { return (float) ((inFixed ? fixedNow : now) - levelStart); }
+			get { return (float) (Now - levelStart); }
 		}
 
 		// Real seconds since the start (or the last Host.Reset).

@@ -20,15 +20,10 @@ namespace UnityEngine
 		// Setting it keeps the world position and rotation, as SetParent does.
 		public Transform parent {
 			get { return par; }
-			set { SetParent (value, true); }
+			set { SetParent (value); }
 		}
 
 		public void SetParent (Transform parent)
-		{
-			SetParent (parent, true);
-		}
-
-		public void SetParent (Transform parent, bool worldPositionStays)
 		{
 			if ((object) parent == par)
 				return;
@@ -42,11 +37,9 @@ namespace UnityEngine
 			par = parent;
 			if (parent != null)
 				parent.kids.Add (this);
-			if (worldPositionStays) {
-				position = wp;
-				rotation = wr;
-				ls = Div (wl, parent != null ? parent.lossyScale : Vector3.one);
-			}
+			position = wp;
+			rotation = wr;
+			ls = Div (wl, parent != null ? parent.lossyScale : Vector3.one);
 			Engine.RefreshTree (gameObject);
 		}
 
@@ -128,15 +121,6 @@ namespace UnityEngine
 		public Quaternion rotation {
 			get { return par == null ? lr : par.rotation * lr; }
 			set { lr = par == null ? value : Quaternion.Inverse (par.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles {
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler (value); }
-		}
-
-		public Vector3 forward {
-			get { return rotation * Vector3.forward; }
 		}
 
 		internal Vector3 TransformPoint (Vector3 p)

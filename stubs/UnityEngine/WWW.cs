@@ -28,7 +28,6 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds (20) };
 		static readonly List<WWW> pending = new List<WWW> ();
 
-		readonly string m_Url;
 		readonly Task task;
 		volatile bool finished;
 		bool done;
@@ -42,7 +41,6 @@ namespace UnityEngine
 
 		public WWW (string url, WWWForm form)
 		{
-			m_Url = url;
 			Uri uri;
 			if (url != null && url.StartsWith ("file://")) {
 				string path = url.Substring (7);
@@ -111,10 +109,6 @@ namespace UnityEngine
 				pending.Clear ();
 		}
 
-		public string url {
-			get { return m_Url; }
-		}
-
 		public bool isDone {
 			get { return done; }
 		}
@@ -124,12 +118,8 @@ namespace UnityEngine
 			get { return done ? m_Error : null; }
 		}
 
-		public byte[] bytes {
-			get { return done && m_Bytes != null ? m_Bytes : new byte[0]; }
-		}
-
 		public string text {
-			get { return Encoding.UTF8.GetString (bytes); }
+			get { return done && m_Bytes != null ? Encoding.UTF8.GetString (m_Bytes) : ""; }
 		}
 
 		// The bundle in the downloaded file, or null before it is done or after an error.

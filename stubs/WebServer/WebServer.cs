@@ -22,19 +22,6 @@ public static class GameWebServer
 	static HttpListener listener;
 	static readonly List<Post> posts = new List<Post>();
 
-	/// <summary>Port from the GAME_WEB_PORT environment variable, 8087 when unset; 0 picks a free one.</summary>
-	public static int ConfiguredPort
-	{
-		get
-		{
-			string s = Environment.GetEnvironmentVariable("GAME_WEB_PORT");
-			return string.IsNullOrEmpty(s) ? 8087 : int.Parse(s);
-		}
-	}
-
-	/// <summary>"http://127.0.0.1:PORT" while running (no trailing slash), else null.</summary>
-	public static string Url { get; private set; }
-
 	/// <summary>While set, every request is answered with HTTP 500 and nothing is recorded.</summary>
 	public static volatile bool Fail;
 
@@ -44,12 +31,17 @@ public static class GameWebServer
 		get { lock (posts) return new List<Post>(posts); }
 	}
 
+	/// <summary>Starts on the port from the GAME_WEB_PORT environment variable, 8087 when unset.</summary>
 	public static string Start()
 	{
-		return Start(ConfiguredPort);
+		string s = Environment.GetEnvironmentVariable("GAME_WEB_PORT");
+		return Start(string.IsNullOrEmpty(s) ? 8087 : int.Parse(s));
 	}
 
-	/// <summary>Starts listening on 127.0.0.1 (restarting if running), clears the records and Fail; returns Url.</summary>
+	/// <summary>
+	/// Starts listening on 127.0.0.1 (restarting if running; port 0 picks a free one), clears the records
+	/// and Fail; returns "http://127.0.0.1:PORT" (no trailing slash).
+	/// </summary>
 	public static string Start(int port)
 	{
 		Stop();
@@ -66,11 +58,10 @@ public static class GameWebServer
 		l.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		l.Start();
 		listener = l;
-		Url = "http://127.0.0.1:" + port;
 		Thread t = new Thread(() => Serve(l));
 		t.IsBackground = true;
 		t.Start();
-		return Url;
+		return "http://127.0.0.1:" + port;
 	}
 
 	public static void Stop()
@@ -78,7 +69,6 @@ public static class GameWebServer
 		if (listener == null) return;
 		listener.Close();
 		listener = null;
-		Url = null;
 	}
 
 	static void Serve(HttpListener l)
