@@ -68,9 +68,11 @@ public class ChatTests : GameTest
 	{
 		MainMenuScene s = MainMenuWithBob ();
 		Assert.Contains ("Global", bob.JoinedChannels);
+		// Bob's object is on (his coroutines run) while the tests drive his Update.
+		bob.gameObject.SetActive (true);
 		s.chatManager.DoSend ("Global", "hello bob");
 		Pump ();
-		ChatMessage got = (ChatMessage)Assert.Single (bob.chatClient.PublicChannels["Global"].Messages);
+		ChatMessage got = (ChatMessage)Assert.Single (bob.chatMsgs["Global"]);
 		Assert.NotSame (s.chatManager.chatMsgs["Global"][0], got);
 		Assert.True (got.GetIsLoaded ());
 		Assert.NotNull (got.GetData ());
