@@ -82,6 +82,7 @@ public class MainMenuScene
 		items.messageOut = Go ("out", t);
 		items.messageIn = Go ("in", t);
 		items.messageOptions = Go ("options", t);
+		items.messageOptions.AddComponent<BoxCollider> ();
 		items.messageOptions.AddComponent<ChatOptions> ().Popup = Go ("popup", items.messageOptions.transform);
 		items.report = Button ("report", t, row, "DoReport").gameObject;
 		items.invite = Button ("invite", t, row, "DoInvite").gameObject;
@@ -123,6 +124,7 @@ public class MainMenuScene
 		s.chatManager = Go ("ChatManager").AddComponent<ChatManager> ();
 		Object.DontDestroyOnLoad (s.chatManager.gameObject); // the chat outlives levels
 		Go ("GUIManager").AddComponent<GUIManager> ();
+		Go ("DriftClubManager").AddComponent<DriftClubManager> ();
 		s.inboxManager = Go ("InboxManager").AddComponent<InboxManager> ();
 		s.inboxManager.notificationIcon = Go ("InboxBadge");
 		s.BuildChatPanel ();

@@ -499,8 +499,13 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 		ExitGames.Client.Photon.Chat.ChatChannel inChannel = this.chatClient.PrivateChannels [channelName];
 		object msg = message;
 		Debug.Log (msg.ToString ());
-		if (sender != ConfigFile.UserId && msg is AddFriendMessage) HandleAddFriendMessage (channelName, (AddFriendMessage)msg);
-		else if (sender != ConfigFile.UserId && msg is InviteMessage) HandleInviteMessage ((InviteMessage)msg);
+		if (sender != ConfigFile.UserId && msg is AddFriendMessage) {
+			((AddFriendMessage)msg).Sender = sender;
+			HandleAddFriendMessage (channelName, (AddFriendMessage)msg);
+		} else if (sender != ConfigFile.UserId && msg is InviteMessage) {
+			((InviteMessage)msg).Sender = sender;
+			HandleInviteMessage ((InviteMessage)msg);
+		}
 	}
 
 	public int GetUserStatus (string user)

@@ -15,9 +15,7 @@ public class ChatOptions : MonoBehaviour
 
 	public void Setup(ChatMessage msg){
 		chatMsg = msg;
-		if (chatMsg.SenderId.Equals (ConfigFile.UserId)) {
-			this.gameObject.SetActive(false);
-		}
+		this.gameObject.SetActive(!chatMsg.SenderId.Equals (ConfigFile.UserId));
 
 	}
 

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -36,28 +37,15 @@ public class Club
 	}
 }
 
-public class ClubReport
-{
-	public string reporterId;
-	public ReportType type;
-	public string targetId;
-	public string clubId;
-	public string extra;
-	public string content;
-	public string message;
-}
-
 /// <summary>
 /// The club this user has joined (null when none), its members' chat status and reports made to
-/// the club service. No club server is reachable here: the last report is kept in lastReport.
+/// the game's information server.
 /// </summary>
 public class DriftClubManager : MonoBehaviour
 {
 	public static DriftClubManager instance;
 
 	public Club joinedClub;
-
-	public ClubReport lastReport;
 
 	void Awake ()
 	{
@@ -66,11 +54,23 @@ public class DriftClubManager : MonoBehaviour
 
 	public void Report (string reporterId, ReportType type, string targetId, string clubId, string extra, string content, string message)
 	{
-		lastReport = new ClubReport {
-			reporterId = reporterId, type = type, targetId = targetId, clubId = clubId,
-			extra = extra, content = content, message = message
-		};
-		Debug.Log ("Report " + type + " of " + targetId + " by " + reporterId + " : " + message);
+		WWWForm form = new WWWForm ();
+		form.AddField ("reporterId", reporterId);
+		form.AddField ("type", type.ToString ());
+		form.AddField ("targetId", targetId);
+		form.AddField ("clubId", clubId);
+		form.AddField ("extra", extra);
+		form.AddField ("content", content);
+		form.AddField ("message", message);
+		StartCoroutine (PostReport (new WWW (ConfigFile.InformationServer + "/post_report.jsp", form)));
+	}
+
+	IEnumerator PostReport (WWW www)
+	{
+		yield return www;
+		if (!string.IsNullOrEmpty (www.error)) {
+			Debug.LogError ("Report : " + www.error);
+		}
 	}
 
 	public void SetUserStatus (string user, int status)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// This user's chat friends, by the name their friend request came from; ChatManager is told of
+/// This user's chat friends, by the user id their friend request came from; ChatManager is told of
 /// each one added or removed.
 /// </summary>
 public class FriendsManager : MonoBehaviour

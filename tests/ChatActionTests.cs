@@ -39,18 +39,18 @@ public class ChatActionTests : GameTest
 	}
 
 	[Fact]
-	public void ReportingALineSendsTheChannelsMessagesAsJson ()
+	public void ReportingALinePostsItWithTheChannelsMessagesAsJsonToTheServer ()
 	{
+		MainMenuScene.PointServersHere (0);
 		MainMenuWithBob ();
-		MainMenuScene.Go ("DriftClub").AddComponent<DriftClubManager> ();
 		Say ("you drive like a cow");
 		Row ("bob").SendMessage ("DoReport"); // what its report button sends; rows keep that button hidden
 		Answer ("Report this message?");
-		ClubReport report = DriftClubManager.instance.lastReport;
-		Assert.Equal ("me", report.reporterId);
-		Assert.Equal ("bob", report.targetId);
-		Assert.Equal ("you drive like a cow", report.message);
-		Assert.Equal ("you drive like a cow", (string)JsonMapper.ToObject (report.content) [0] ["Message"]);
+		Settle (0.1f);
+		GameWebServer.Post report = Assert.Single (GameWebServer.Posts);
+		Assert.Equal ("/post_report.jsp", report.Path);
+		Assert.Equal (new[] { "me", "REPORT_CHAT_CONTENT", "bob", "you drive like a cow" }, new[] { report.Fields ["reporterId"], report.Fields ["type"], report.Fields ["targetId"], report.Fields ["message"] });
+		Assert.Equal ("you drive like a cow", (string)JsonMapper.ToObject (report.Fields ["content"]) [0] ["Message"]);
 	}
 
 	[Fact]
@@ -62,7 +62,7 @@ public class ChatActionTests : GameTest
 		Click (scene.chatRoom.muteBtn);
 		Answer ("Tap a player's mute button to hide their messages.");
 		Click (Row ("bob").Currect.mute);
-		Answer ("Mute bob?");
+		Answer ("Mute Bob?");
 		Settle (0.1f);
 		Assert.Equal (new[] { "Player : hi all (now)" }, scene.Rows ());
 		Say ("more spam");
@@ -75,12 +75,12 @@ public class ChatActionTests : GameTest
 		MainMenuWithBob ();
 		Say ("anyone?");
 		Click (Row ("bob").Currect.pm);
-		Answer ("Message to bob", "hi bob");
+		Answer ("Message to Bob", "hi bob");
 		Assert.Contains (IMServer.Messages ("bob"), m => m.From == "me" && m.Text == "hi bob");
 		IMServer.Block ("me", "bob");
 		Settle (0.1f);
 		Click (Row ("bob").Currect.pm);
-		Answer ("bob is blocked.");
+		Answer ("Bob is blocked.");
 		Assert.Single (IMServer.Messages ("bob"));
 	}
 
@@ -93,9 +93,9 @@ public class ChatActionTests : GameTest
 		Click (scene.chatRoom.inviteButton);
 		Answer ("Tap a player's invite button to invite them to your game.");
 		Click (Row ("bob").Currect.invite);
-		Answer ("bob");
+		Answer ("Bob");
 		Settle (0.5f);
-		Assert.Equal ("You invited bob to play with you. (now)", scene.Rows () [0]);
+		Assert.Equal ("You invited Bob to play with you. (now)", scene.Rows () [0]);
 		Pump ();
 		ChatMessageV2 invite = (ChatMessageV2)bob.chatClient.PublicChannels ["Global"].Messages.Last ();
 		Assert.Equal (new object[] { 1, "me", "bob", "r1" }, new object[] { invite.Type, invite.SenderId, invite.ReceiverId, invite.RoomName });
@@ -262,7 +262,7 @@ public class ChatActionTests : GameTest
 		MainMenuWithBob ();
 		As ("bob", () => bob.SendAddFriendRequest ("me"));
 		Settle (0.1f);
-		Answer ("bob wants to add you as friend");
+		Answer ("Bob wants to add you as friend");
 		Assert.Equal (new[] { "bob" }, FriendsManager.Instance.Friends);
 		AddFriendMessage reply = Reply<AddFriendMessage> ();
 		Assert.True (reply.Accept);
@@ -304,7 +304,7 @@ public class ChatActionTests : GameTest
 		As ("bob", () => bob.SendInviteGroupRequest ("me", "g1"));
 		GroupsManager.Instance.MyGroups.Clear (); // those were bob's: the groups are one per process
 		Settle (0.1f);
-		Answer ("bob wants to add you in group : Drifters");
+		Answer ("Bob wants to add you in group : Drifters");
 		Settle (0.1f);
 		Assert.Equal (new[] { "bob" }, GroupsManager.Instance.MyGroups ["g1"].Members);
 		Assert.Contains ("g1", scene.chatManager.JoinedChannels);

@@ -56,10 +56,10 @@ public class ChatTests : GameTest
 		return m;
 	}
 
-	// The options object of a row, shown as the row's options button.
+	// The options button of a row, shown on other players' lines.
 	static ChatOptions Options (ChatIcon row)
 	{
-		row.Currect.messageOptions.SetActive (true);
+		Assert.True (row.Currect.messageOptions.activeSelf);
 		return row.Currect.messageOptions.GetComponent<ChatOptions> ();
 	}
 
@@ -289,8 +289,6 @@ public class ChatTests : GameTest
 		MainMenuScene s = MainMenu ();
 		Receive (s, "bob", "a");
 		Receive (s, "carl", "b");
-		foreach (ChatIcon row in s.chatView.children)
-			Options (row);
 		ChatOptions a = Options (Shown (s, "a")), b = Options (Shown (s, "b"));
 		a.SendMessage ("OnClick");
 		Assert.True (a.Popup.activeSelf);

@@ -35,6 +35,7 @@ public abstract class GameTest : IDisposable
 		InboxManager.OnSocketError = null;
 		InboxUIHandler.isVisible = false;
 		NetworkLobby.guiState = null;
+		DriftClubManager.instance = null;
 		NetworkChecker.Instance.signInAsked = false;
 		Settings.Initialized = false;
 		Translations.CurrentLanguage = LanguageCode.EN;
@@ -83,11 +84,11 @@ public abstract class GameTest : IDisposable
 	}
 
 	// The prefs hold one user: ConfigFile.UserId and the player name are read at each access. Bob's
-	// name is his id: chat replies go to the name a request came from.
+	// name ("Bob") is not his id.
 	protected static void As (string id, Action act)
 	{
 		PlayerPrefs.SetString ("UserId", id);
-		PlayerPrefs.SetString ("playerName", id == "me" ? "Player" : id);
+		PlayerPrefs.SetString ("playerName", id == "me" ? "Player" : id == "bob" ? "Bob" : id);
 		act ();
 		PlayerPrefs.SetString ("UserId", "me");
 		PlayerPrefs.SetString ("playerName", "Player");

@@ -1,6 +1,7 @@
 // Stand-in for the game's web server (the real one can't be had here): the crash log service that
 // CrashReport posts to ("ServerUrl" pref + "/crashlogs/") and the information server that
-// CrashReportUpload posts engine crash reports to (InformationServer + "/post_crash.jsp").
+// CrashReportUpload posts engine crash reports to (InformationServer + "/post_crash.jsp"), where
+// DriftClubManager also posts chat reports (InformationServer + "/post_report.jsp").
 // A loopback HTTP listener that records each posted form and answers as the game expects.
 using System;
 using System.Collections.Generic;
@@ -91,7 +92,7 @@ public static class GameWebServer
 		int status = 200;
 		string reply;
 		if (Fail) { status = 500; reply = "Internal Server Error"; }
-		else if (ctx.Request.HttpMethod != "POST" || (path != "/crashlogs/" && path != "/post_crash.jsp")) { status = 404; reply = "Not Found"; }
+		else if (ctx.Request.HttpMethod != "POST" || (path != "/crashlogs/" && path != "/post_crash.jsp" && path != "/post_report.jsp")) { status = 404; reply = "Not Found"; }
 		else
 		{
 			Post p = new Post { Path = path };
@@ -102,7 +103,7 @@ public static class GameWebServer
 				p.Fields[key] = eq < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(eq + 1));
 			}
 			lock (posts) posts.Add(p);
-			reply = path == "/crashlogs/" ? "OK" : "{\"Error\":\"\",\"Message\":\"crash report received\"}";
+			reply = path != "/post_crash.jsp" ? "OK" : "{\"Error\":\"\",\"Message\":\"crash report received\"}";
 		}
 		byte[] bytes = Encoding.UTF8.GetBytes(reply);
 		ctx.Response.StatusCode = status;
