@@ -113,8 +113,8 @@ public class CrashReportUpload : MonoBehaviour
             PostCrashReply reply = LitJson.JsonMapper.ToObject<PostCrashReply>(www.text);
             if(reply != null && string.IsNullOrEmpty(reply.Error))
             {
-                // The report is not removed here, so it may be uploaded again on a later run.
                 Debug.Log("report uploaded successfully, now removing it locally");
+                r.Remove();
             }
             else if(reply != null)
             {

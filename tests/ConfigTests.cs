@@ -293,7 +293,7 @@ public class ConfigTests : GameTest
 	}
 
 	[Fact]
-	public void UploadToServersPostsEveryEngineCrashReport ()
+	public void UploadToServersPostsEveryEngineCrashReportOnceAndRemovesIt ()
 	{
 		PlayerPrefs.SetString ("UserId", "me");
 		MainMenuScene.PointServersHere (0);
@@ -303,7 +303,9 @@ public class ConfigTests : GameTest
 		Assert.Equal (new[] { "crash A", "crash B" }, Sent ("text", "/post_crash.jsp"));
 		Assert.Equal (new[] { "me", "me" }, Sent ("userID", "/post_crash.jsp"));
 		Assert.True (Logged ("Log", "report uploaded successfully"));
-		Assert.Equal (2, UnityEngine.CrashReport.reports.Length);
+		Assert.Empty (UnityEngine.CrashReport.reports);
+		Uploader ("UploadToServers");
+		Assert.Equal (2, Sent ("text", "/post_crash.jsp").Count);
 	}
 
 	[Fact]
