@@ -269,13 +269,17 @@ public class MainMenuScene
 	}
 
 	// A driver whose body textures come from the asset bundles under StreamingAssets, which ship with
-	// the example: each bundle file names the Resources path of its main asset, stored here.
+	// the example: each bundle file names the Resources path of its main asset, stored here. It stands
+	// aside from the menu's buttons, before the main camera, so a click on it reaches it.
 	void BuildBundledDriver ()
 	{
 		GameObject list = Go ("allBodyTextures");
 		list.AddComponent<DriverBodyTextures> ().textures = new string[] { "drivers/body_0", "drivers/body_1" };
 		Host.StoreAsset ("drivers/allBodyTextures", list);
 		GameObject preview = Go ("DriverPreview", null, false);
+		preview.transform.position = new Vector3 (10, 0, 0);
+		preview.AddComponent<BoxCollider> ();
+		Go ("MainCamera").AddComponent<Camera> ().transform.position = new Vector3 (10, 0, -5);
 		bundledDriver = preview.AddComponent<DriverSelector> ();
 		bundledDriver.bodyMesh = Mesh ("body", preview.transform).gameObject;
 		bundledDriver.loadingLabel = Label ("Loading", preview.transform);

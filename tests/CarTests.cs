@@ -10,14 +10,6 @@ public class CarTests : GameTest
 {
 	const string Flag = "theme1/HD/flags/flag_";
 
-	public class Board : MonoBehaviour
-	{
-		public string text = "";
-		void SetCarName (string s) { text += s; }
-		void SetDriverName (string s) { text += "," + s; }
-		void SetImageName (string s) { text += "," + s; }
-	}
-
 	static T Add<T> (string name, Transform parent = null) where T : Component { return Go (name, parent).AddComponent<T> (); }
 
 	static void Set (params string[] pairs)
@@ -59,7 +51,10 @@ public class CarTests : GameTest
 		foreach (string n in new[] { "paint", "windows" })
 			Mesh (n, t).gameObject.AddComponent<SetTextureFromPlayerPref> ().prefName = n;
 		Add<AttachPlate> ("plate", t);
-		Add<Board> ("InfoBoard", t);
+		InfoBoard board = Add<InfoBoard> ("InfoBoard", t);
+		board.carNameLabel = Label ("car", board.transform);
+		board.driverNameLabel = Label ("driver", board.transform);
+		board.image = Add<UITextureDynamic> ("image", board.transform);
 		Add<Projector> ("Projector_Dirt", t).material = new Material (Shader.Find ("Projector"));
 		car.AddComponent<NetworkRigidbody> ();
 		GameObject racer = Go ("Racer");
@@ -87,7 +82,13 @@ public class CarTests : GameTest
 		Add<NumbersPlatesPrefabs> ("Plates").platePrefab = plate;
 	}
 
-	static string PlateText (Component car) { return string.Join ("", Array.ConvertAll (car.GetComponentsInChildren<UILabel> (), l => l.text)); }
+	static string PlateText (Component car) { return string.Join ("", Array.ConvertAll (car.GetComponentInChildren<NumberPlateSetter> ().GetComponentsInChildren<UILabel> (), l => l.text)); }
+
+	static string BoardText (Component car)
+	{
+		InfoBoard b = car.GetComponentInChildren<InfoBoard> ();
+		return b.carNameLabel.text + "," + b.driverNameLabel.text + "," + b.image.File;
+	}
 
 	// Photon calls RPCs and OnPhotonSerializeView by reflection.
 	static void Call (Component c, string method, params object[] args)
@@ -117,10 +118,12 @@ public class CarTests : GameTest
 		Add<RacingSystem> ("racingSystem");
 		Add<RacingHUD> ("racingHUD");
 		Add<MiniMap> ("Camera", Go ("miniMap").transform);
+		// The engine keeps the suit's material and texture under one name.
 		Material suit = new Material (Shader.Find ("Diffuse"));
-		suit.mainTexture = Blank ("suits/red");
-		Host.StoreAsset ("suits/red_mat", suit);
-		Set ("driver_body_texture", "suits/red_mat");
+		suit.mainTexture = new Texture2D (1, 1);
+		Host.StoreAsset ("suits/red", suit);
+		Blank ("suits/red");
+		Set ("driver_body_texture", "suits/red");
 		Mesh ("body", Go ("Racer").transform);
 		return Add<SelectedCar2> ("Spawner");
 	}
@@ -142,7 +145,8 @@ public class CarTests : GameTest
 		Assert.Same (car, rs.GetComponent<RacingSystem> ().CarObject);
 		Assert.Same (car, hud.GetComponent<RacingHUD> ().Car);
 		Assert.Same (car, GameObject.Find ("miniMap/Camera").GetComponent<MiniMap> ().target);
-		Assert.Equal ("suits/red", WornName (GameObject.Find ("Racer/body").transform));
+		Assert.Same (Resources.Load<Material> ("suits/red").mainTexture, Worn (GameObject.Find ("Racer/body").transform));
+		Assert.Equal ("suits/red", WornName (car.GetComponentInChildren<PrepareRacer> ().body));
 		Assert.Same (rs, car.GetComponent<OutOfRoadChecking> ().forwardOnOutTo[0]);
 		Assert.Same (hud, car.GetComponent<ForwardOnCollision> ().to[0]);
 		Assert.NotNull (car.GetComponent<CarSpeedFines> ());
@@ -270,7 +274,7 @@ public class CarTests : GameTest
 		Assert.Equal ("Ace", mine.name);
 		Assert.Equal ("Player", mine.playerId);
 		Assert.NotNull (mine.GetComponentInChildren<PrepareRacer> ());
-		Assert.Equal ("cars/test,Ace,", mine.GetComponentInChildren<Board> ().text);
+		Assert.Equal ("cars/test,Ace,", BoardText (mine));
 		Assert.NotNull (mine.GetComponent<GravityPull> ());
 		Assert.Null (other.GetComponent<GravityPull> ());
 	}
@@ -318,7 +322,7 @@ public class CarTests : GameTest
 		car.setCarTexture ("paints/red", 2);
 		Assert.Equal ("Rival", car.name);
 		Assert.Equal ("B9456", PlateText (car));
-		Assert.Equal ("cars/x,Rival,img", car.GetComponentInChildren<Board> ().text);
+		Assert.Equal ("cars/x,Rival,img", BoardText (car));
 		Assert.Same (suit, Worn (car.GetComponentInChildren<PrepareRacer> ().body));
 		Assert.Same (paint, Worn (car, "windows"));
 		Assert.Null (Worn (car, "paint"));
@@ -339,7 +343,7 @@ public class CarTests : GameTest
 		Call (watched, "receiveOwner", rival);
 		Call (mine, "receiveOwner", PhotonNetwork.player);
 		Assert.Equal ("Rival", race.playerId);
-		Assert.Null (race.GetComponentInChildren<UILabel> () ?? mine.GetComponentInChildren<UILabel> ());
+		Assert.Null (race.transform.Find ("CoM").GetComponentInChildren<UILabel> () ?? mine.transform.Find ("CoM").GetComponentInChildren<UILabel> ());
 		UILabel label = watched.transform.Find ("CoM").GetComponentInChildren<UILabel> ();
 		Assert.Equal ("Rival", label.text);
 		Assert.Same (label, watched.GetComponent<CarLOD> ().playerName);
@@ -405,16 +409,25 @@ public class CarTests : GameTest
 		return s;
 	}
 
+	// A left click at x pixels across the middle row of the screen.
+	static void Click (float x)
+	{
+		Host.SetMouse (new Vector3 (x, 384, 0), false);
+		Host.SetMouse (new Vector3 (x, 384, 0), true);
+		Host.Frame ();
+	}
+
 	[Fact]
-	public void MenuBundledDriverLoadsAndClicksCycleAndSave ()
+	public void MenuBundledDriverLoadsAndClicksOnItCycleAndSave ()
 	{
 		DriverSelector s = MainMenu ().bundledDriver;
 		Host.Run (0.2f);
 		Assert.Equal ("loading done", s.loadingLabel.text);
 		foreach (string suit in new[] { "drivers/body_0", "drivers/body_1", "drivers/body_0" }) {
+			Click (0);
 			Assert.Equal (suit, WornName (s.bodyMesh.transform));
 			Assert.Equal (suit, Saved ("driver_body_texture"));
-			s.SendMessage ("OnMouseDown");
+			Click (512);
 		}
 	}
 

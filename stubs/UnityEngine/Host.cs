@@ -1,6 +1,7 @@
 // Not part of the engine: the side of the engine stand-in that a host program (the example, the tests)
 // drives in place of the engine's player loop.
 using System;
+using System.Collections.Generic;
 using System.Threading;
 
 namespace UnityEngine
@@ -22,7 +23,8 @@ namespace UnityEngine
 		// it, FixedUpdate and a rigidbody step for every fixedDeltaTime of game time passed, Update,
 		// due Invokes, coroutines, LateUpdate. Log lines written on other threads since the last frame
 		// reach the log callbacks first, and web requests that have ended are done. A mouse press set
-		// with SetMouse is seen in this frame only.
+		// with SetMouse is seen in this frame only; after Start it sends OnMouseDown to the object whose
+		// collider the main camera's ray through the mouse hits.
 		public static void Frame (float dt = 0.02f)
 		{
 			Engine.mainThread = Thread.CurrentThread.ManagedThreadId;
@@ -33,6 +35,10 @@ namespace UnityEngine
 			Time.now += Time.delta;
 			Input.BeginFrame ();
 			Engine.RunStarts ();
+			Camera cam = Camera.main;
+			RaycastHit hit;
+			if (Input.GetMouseButtonDown (0) && cam != null && Physics.Raycast (cam.ScreenPointToRay (Input.mousePosition), out hit, float.PositiveInfinity))
+				hit.collider.gameObject.SendMessage ("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			while (Time.fixedNow + Time.fixedDeltaTime <= Time.now + 1e-6) {
 				Time.fixedNow += Time.fixedDeltaTime;
 				Time.inFixed = true;
@@ -78,12 +84,20 @@ namespace UnityEngine
 					Messages.Call (c, "OnLevelWasLoaded", level, true, true);
 		}
 
-		// What Resources.Load(path) returns. A GameObject stored here (or a component's GameObject)
+		// What Resources.Load(path) returns; it replaces only an asset of its own type stored under that
+		// path, as the engine keeps a material and a texture of one name side by side. A GameObject stored here (or a component's GameObject)
 		// leaves the scene and becomes a prefab: no messages, not found by Find; Instantiate copies it
 		// into the scene.
 		public static void StoreAsset (string path, Object o)
 		{
-			Resources.assets[path] = o;
+			List<Object> stored;
+			if (!Resources.assets.TryGetValue (path, out stored))
+				Resources.assets[path] = stored = new List<Object> ();
+			int same = stored.FindIndex (a => a.GetType () == o.GetType ());
+			if (same < 0)
+				stored.Add (o);
+			else
+				stored[same] = o;
 			GameObject go = Engine.GameObjectOf (o);
 			if (go != null) {
 				go.isAsset = true;
