@@ -35,9 +35,8 @@ namespace UnityEngine
 			Time.now += Time.delta;
 			Input.BeginFrame ();
 			Engine.RunStarts ();
-			Camera cam = Camera.main;
 			RaycastHit hit;
-			if (Input.GetMouseButtonDown (0) && cam != null && Physics.Raycast (cam.ScreenPointToRay (Input.mousePosition), out hit, float.PositiveInfinity))
+			if (Input.GetMouseButtonDown (0) && Camera.main != null && Physics.Raycast (Camera.main.ScreenPointToRay (Input.mousePosition), out hit, float.PositiveInfinity))
 				hit.collider.gameObject.SendMessage ("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			while (Time.fixedNow + Time.fixedDeltaTime <= Time.now + 1e-6) {
 				Time.fixedNow += Time.fixedDeltaTime;
@@ -85,9 +84,9 @@ namespace UnityEngine
 		}
 
 		// What Resources.Load(path) returns; it replaces only an asset of its own type stored under that
-		// path, as the engine keeps a material and a texture of one name side by side. A GameObject stored here (or a component's GameObject)
-		// leaves the scene and becomes a prefab: no messages, not found by Find; Instantiate copies it
-		// into the scene.
+		// path, as the engine keeps a material and a texture of one name side by side. A GameObject
+		// stored here (or a component's GameObject) leaves the scene and becomes a prefab: no messages,
+		// not found by Find; Instantiate copies it into the scene.
 		public static void StoreAsset (string path, Object o)
 		{
 			List<Object> stored;
