@@ -561,9 +561,10 @@ public class ChatIcon : MonoBehaviour
     }
     public void TakeTheToken(TokenReply tokenReply)
     {
-        // A version of -1 is treated as offline, so no join is tried and tokenRequested stays set.
+        // A version of -1 is treated as offline, so no join is tried.
         if (NetworkLobby.version == -1)
         {
+            tokenRequested = false;
             GuiManager.ShowDriftClubIsNotAvailableInOffline();
         }
         else
@@ -618,6 +619,10 @@ public class ChatIcon : MonoBehaviour
         }
         this.Room = null;
         this.WebRoom = null;
+        if (this.Currect.join)
+        {
+            this.Currect.join.SetActive(false);
+        }
         if (this.currentChatMessage == null)
         {
             if (this.Currect.join)

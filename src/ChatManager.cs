@@ -417,7 +417,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 			Debug.Log ("Subscribed channel : " + s);
 		}
 
-		if (!string.IsNullOrEmpty (freeModePhotonRoomName)) {
+		if (!string.IsNullOrEmpty (freeModePhotonRoomName) && channels.Contains (freeModePhotonRoomName)) {
 			SendJoinRoomMessage (freeModePhotonRoomName);
 		}
 	}

@@ -24,9 +24,11 @@ public class ChatOptions : MonoBehaviour
 		Debug.Log ("Show Chat options");
 
 		
+		// Hide runs on every row's options, this one too, so the state is read first.
+		bool show = !isShowing;
 		SendMessageUpwards ("HideAllChatOptions");
 		
-		isShowing = !isShowing;
+		isShowing = show;
 		Popup.SetActive (isShowing);
 
 	}
@@ -36,6 +38,7 @@ public class ChatOptions : MonoBehaviour
 	}
 
 	public void Hide(){
+		isShowing = false;
 		Popup.SetActive (false);
 	}
 	

@@ -211,10 +211,10 @@ public class ChatRoom : MonoBehaviour
 			}
 			if (!global)
 				global = utiles.findChildByName(gameObject, "Global_button", false);
-			Deselect(global, "world_chat_d");
+			Deselect(global, "world_chat");
 			if (!local)
 				local = utiles.findChildByName(gameObject, "Local_button", false);
-			Select(local, "country_chat");
+			Select(local, "country_chat_d");
 			lastSelectedRoom = roomType;
 		}
 
@@ -396,7 +396,7 @@ public class ChatRoom : MonoBehaviour
 		{
 			elapsed = 0;
 
-			if (ChatManager.Instance != null)
+			if (ChatManager.Instance != null && ChatManager.Instance.chatClient != null)
 			{
 				bool enabled = true;
 				if (enabled && !ChatManager.Instance.chatClient.CanChat)
@@ -513,7 +513,7 @@ public class ChatRoom : MonoBehaviour
 		{
 			if (ChatManager.Instance.JoinedChannels.Contains(selectedChannelName))
 			{
-                if (DriftClubManager.instance.joinedClub != null)
+                if (DriftClubManager.instance != null && DriftClubManager.instance.joinedClub != null)
                 {
                     if (DriftClubManager.instance.joinedClub.members.Count > 0)
                     {
@@ -524,7 +524,7 @@ public class ChatRoom : MonoBehaviour
 		}
 		else if (roomType == RoomType.Game)
 		{
-			if (PhotonNetwork.room != null)
+			if (PhotonNetwork.room != null && System.Array.IndexOf(channels, PhotonNetwork.room.name) >= 0)
 			{
 				// Inform everyone on our channel about having joined the game
 				ChatManager.Instance.DoSend(PhotonNetwork.room.name, "[00FF00]has joined the room!");
@@ -532,7 +532,7 @@ public class ChatRoom : MonoBehaviour
 			}
 		}
 
-		if (PhotonNetwork.room != null)
+		if (PhotonNetwork.room != null && System.Array.IndexOf(channels, PhotonNetwork.room.name) >= 0)
 		{
 			ChatManager.Instance.SendJoinRoomMessage(PhotonNetwork.room.name);
 			photonRoomName = PhotonNetwork.room.name;
@@ -546,8 +546,8 @@ public class ChatRoom : MonoBehaviour
 			Debug.LogError("chatView == null");
 			return;
 		}
-		// A join or leave notice on any channel other than Global reloads the view under the
-		// selected channel name, even when it arrived on a different channel.
+		// A join or leave notice on a channel other than Global and the selected one is loaded into
+		// the view too; the selected channel's batch is loaded below.
 		if (channelName != "Global")
 		{
 			string lastMsg = string.Empty;
@@ -561,7 +561,7 @@ public class ChatRoom : MonoBehaviour
 				lastSenderName = chatMessage.SenderName;
 			}
 
-			if (lastMsg.Contains("[00FF00]has joined the room!") || lastMsg.Contains("[FF0000]has left the room!"))
+			if ((lastMsg.Contains("[00FF00]has joined the room!") || lastMsg.Contains("[FF0000]has left the room!")) && channelName != selectedChannelName)
 			{
 				chatView.LoadChat(selectedChannelName, senders, messages, lastSelectedLanguage);
 			}
@@ -599,7 +599,7 @@ public class ChatRoom : MonoBehaviour
 		if ((bool)PhotonNetwork.masterClient.customProperties["gameStarted"])
 		{
 			// set us in an established state...
-			PhotonNetwork.player.customProperties["gameStarted"] = true;
+			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "gameStarted", true } });
 
 			// Load the level and sync
 			string level = (string)PhotonNetwork.room.customProperties["gameTrack"];

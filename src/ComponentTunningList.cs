@@ -75,9 +75,6 @@ public class ComponentTunningList : ScriptableObject{
         /// </summary>
         private bool getcomp(){
             if (objectComponent != null) return true;
-            // In the editor a lookup is tried only on a Random.Range(0, 10) result of 0 or 1,
-            // about one call in five, so component can return null even when the object exists.
-            if (UnityEngine.Application.isEditor && UnityEngine.Random.Range(0, 10) > 1) return false;
             Transform ct = utiles.Find(this.fullPathObject);
             if (ct == null) return false;
             string t = this.name;
@@ -134,12 +131,12 @@ public class ComponentTunningList : ScriptableObject{
     public static ComponentTunningList Instance{
         get{
             if(mInstance == null){
-                // A fresh instance is built and the saved asset's entries copied in, so edits
+                // A fresh instance is built and clones of the saved asset's entries added, so edits
                 // change this instance rather than the loaded asset.
                 mInstance = (ComponentTunningList)ScriptableObject.CreateInstance(typeof(ComponentTunningList));
                 ComponentTunningList tunning = Resources.Load(mlFileName, typeof(ComponentTunningList)) as ComponentTunningList;
                 // When no asset is found the list simply starts empty.
-                if (tunning) mInstance.objectsComponents.AddRange(tunning.objectsComponents);
+                if (tunning) mInstance.objectsComponents.AddRange(tunning.objectsComponents.ConvertAll(o => o.Clone()));
             }
             return mInstance;
         }

@@ -295,6 +295,7 @@ public class CrashReport : MonoBehaviour
     }
     void OnDestroy()
     {
+        Application.RegisterLogCallback(null);
         if (addedErrors != null)
             lock (addedErrors)
             {

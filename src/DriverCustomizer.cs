@@ -172,6 +172,7 @@ public class DriverCustomizer : MonoBehaviour
 		if (bodyMesh != null) {
 			Material bodyMaterial = new Material (bodyMesh.renderer.material);// copy of the source texture
 			bodyMaterial.mainTexture = (Texture2D)Resources.Load (TexturesReplacerListData.GetAlternativeTextureName( current_body_texture ), typeof(Texture2D));
+			Destroy (bodyMesh.renderer.material);
 			bodyMesh.renderer.material = bodyMaterial;
 		}
 

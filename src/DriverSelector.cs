@@ -36,6 +36,9 @@ public class DriverSelector : MonoBehaviour
         // The second assignment wins, so every bundle is looked up with the android extension.
         extension = "assetBundle_android";
          string streamingAssetsPath = Application.dataPath + "/StreamingAssets/";
+         // On Android the data path is the package file, whose StreamingAssets are read through jar:.
+         if (Application.platform == RuntimePlatform.Android)
+             streamingAssetsPath = "jar:file://" + Application.dataPath + "!/assets/";
 
         
          if (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer && !streamingAssetsPath.Contains("://"))
@@ -51,7 +54,7 @@ public class DriverSelector : MonoBehaviour
             // Yielding the WWW waits until the download is done, so this loop body runs once.
             yield return www;
 
-            GameObject allBodyTextures = (GameObject)www.assetBundle.mainAsset;
+            GameObject allBodyTextures = www.assetBundle ? (GameObject)www.assetBundle.mainAsset : null;
             if (allBodyTextures == null)
             {
                 loadingLabel.text = "all driver body textures is null";
@@ -92,7 +95,7 @@ public class DriverSelector : MonoBehaviour
 
                             yield return www;
 
-                            body_textures[i] = (Texture2D)(www.assetBundle.mainAsset);
+                            body_textures[i] = www.assetBundle ? (Texture2D)(www.assetBundle.mainAsset) : null;
                             
   
 
@@ -143,6 +146,7 @@ public class DriverSelector : MonoBehaviour
 
     void OnMouseDown()
     {
+       if (body_textures_names.Length == 0) return;
        current_body_texture = getBodyTextureNextTo(current_body_texture);
        bodyMesh.renderer.material.mainTexture = getBodyTexture(current_body_texture);
 

@@ -169,6 +169,7 @@ public class DriverSelector2 : MonoBehaviour
         {
             Material bodyMaterial  = new Material(   bodyMesh.renderer.material);// copy of the source texture
             bodyMaterial.mainTexture = (Texture2D) Resources.Load(TexturesReplacerListData.GetAlternativeTextureName( current_body_texture ), typeof( Texture2D ) );
+            Destroy(bodyMesh.renderer.material);
             bodyMesh.renderer.material = bodyMaterial;
         }
 
@@ -201,6 +202,7 @@ public class DriverSelector2 : MonoBehaviour
         {
             Material faceMaterial = new Material(faceMesh.renderer.material);// clone
             faceMaterial.mainTexture = (Texture2D) Resources.Load( TexturesReplacerListData.GetAlternativeTextureName( current_face_texture )  , typeof( Texture2D ) );
+            Destroy(faceMesh.renderer.material);
             faceMesh.renderer.material = faceMaterial;
         }
         
@@ -232,6 +234,7 @@ public class DriverSelector2 : MonoBehaviour
         {
             Material helmetMaterial = new Material(helmetMesh.renderer.material);// clone
             helmetMaterial.mainTexture = (Texture2D)Resources.Load(TexturesReplacerListData.GetAlternativeTextureName(current_helmet_texture), typeof(Texture2D));
+            Destroy(helmetMesh.renderer.material);
             helmetMesh.renderer.material = helmetMaterial;
         }
 
@@ -260,6 +263,7 @@ public class DriverSelector2 : MonoBehaviour
         {
             Material flagMaterial = new Material(flagMesh.renderer.material);// clone
             flagMaterial.mainTexture = (Texture2D)Resources.Load(TexturesReplacerListData.GetAlternativeTextureName(current_flag_texture), typeof(Texture2D));
+            Destroy(flagMesh.renderer.material);
             flagMesh.renderer.material = flagMaterial;
         }
         

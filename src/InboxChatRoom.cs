@@ -259,9 +259,8 @@ public class InboxChatRoom : MonoBehaviour
     // --------------- :: callback :: -------------------------
     void OnReceiveIMMessage(List<IMMessage> iMsgs)
     {
-        // Keeps only messages sent to or from the open friend; update is overwritten, not OR-ed,
-        // so a later batch with no match can clear a refresh still pending from an earlier batch
-        // in the same frame.
+        // Keeps only messages sent to or from the open friend; update is OR-ed, so a later batch
+        // with no match keeps a refresh still pending from an earlier batch in the same frame.
         bool add = false;
         foreach (var msg in iMsgs)
         {
@@ -276,7 +275,7 @@ public class InboxChatRoom : MonoBehaviour
                 }
             }
         }
-        update = add;
+        update |= add;
     }
 
     void OnReceiveIMFriends(List<IMResponeFriend> iMFriends)
@@ -446,12 +445,12 @@ public class InboxChatRoom : MonoBehaviour
     public void JoinRoomById(string roomId, GameObject receiver)
     {
         // Looks up the room in the web list and in Photon's list; which one is used depends on
-        // UseWebRooms, and that one may still be null even if the other was found.
+        // UseWebRooms, and that one must be found.
         WebRoomInfo _room = NetworkLobby.WebRooms.Find(x => x.GameId.Equals(roomId));
         RoomInfo __room = PhotonNetwork.GetRoomList().ToList().Find(x => x.name.Equals(roomId));
 
         // error
-        if (__room == null && _room == null)
+        if (NetworkLobby.UseWebRooms ? _room == null : __room == null)
         {
             Debug.LogError("null room");
             return;
@@ -675,7 +674,7 @@ public class InboxChatRoom : MonoBehaviour
 			PhotonNetwork.masterClient.customProperties["gameStarted"] = false;
 		if ((bool)PhotonNetwork.masterClient.customProperties["gameStarted"])
 		{
-			PhotonNetwork.player.customProperties["gameStarted"] = true;
+			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "gameStarted", true } });
 			string path = (string)PhotonNetwork.room.customProperties["gameTrack"];
 			NetworkLobby.Instance.StartCoroutine(NetworkLobby.Instance.LoadLevel(path, 1, (float)PhotonNetwork.time));
 		}

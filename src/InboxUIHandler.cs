@@ -133,7 +133,7 @@ public class InboxUIHandler : MonoBehaviour
     void OnTabSelect(GameObject tab)
     {
         lastTabSelected = tab;
-        if (tab == globalChatRoom)
+        if (tab == globalChatButton)
         {
             if (ChatView.instance != null)
                 ChatView.instance.Drag(Vector2.zero);

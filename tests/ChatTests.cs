@@ -209,6 +209,9 @@ public class ChatTests : GameTest
 		Assert.Equal ("SE", s.chatRoom.selectedChannelName);
 		Assert.Equal ("Country Chat Room", s.chatRoom.currentChatLabel.TextKey);
 		Assert.Equal (new[] { "Player : hej (now)" }, s.Rows ());
+		s.chatManager.DoSend ("SE", "[00FF00]has joined the room!");
+		MainMenuScene.Settle (0.1f, s.chatManager);
+		Assert.Equal (new[] { "Player : has joined the room! (now)", "Player : hej (now)" }, s.Rows ());
 		Click (s, "Game_button");
 		Assert.Equal ("InGameTemporaryRoom", s.chatRoom.selectedChannelName);
 		Assert.Contains ("InGameTemporaryRoom", s.chatManager.JoinedChannels);

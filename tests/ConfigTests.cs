@@ -164,10 +164,12 @@ public class ConfigTests : GameTest
 		Host.StoreAsset ("componentTunningList", asset);
 		AudioSource engine = Engine ();
 		engine.pitch = 2;
+		Host.Editor = true;
 		Assert.NotSame (asset, ComponentTunningList.Instance);
 		Entry e = ComponentTunningList.Instance.objectsComponents[ComponentTunningList.getObjectComponent ("UnityEngine.AudioSource", "Car/Engine")];
 		Assert.Same (engine, e.component);
 		Assert.True (e.addProperty ("pitch"));
+		Assert.Empty (asset.objectsComponents[0].propertys);
 		Assert.Equal (new[] { 2f, 2f, 3f }, new[] { e.propertys[0].initValue, e.propertys[0].startValue, e.propertys[0].endValue });
 		e["pitch"] = 1.5f;
 		Assert.Equal (1.5f, engine.pitch);
@@ -176,6 +178,8 @@ public class ConfigTests : GameTest
 		Assert.NotSame (e.propertys[0], copy.propertys[0]);
 		Assert.Equal (3f, copy.propertys[0].endValue);
 		Assert.Same (engine, copy.component);
+		for (int i = 0; i < 10; i++)
+			Assert.Same (engine, e.Clone ().component);
 	}
 
 	[Fact]

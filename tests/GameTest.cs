@@ -35,6 +35,7 @@ public abstract class GameTest : IDisposable
 		InboxManager.OnSocketError = null;
 		InboxUIHandler.isVisible = false;
 		NetworkLobby.guiState = null;
+		NetworkLobby.WebRooms.Clear ();
 		DriftClubManager.instance = null;
 		NetworkChecker.Instance.signInAsked = false;
 		Settings.Initialized = false;

@@ -306,8 +306,10 @@ public class InboxTests : GameTest
 		Chat ();
 		Assert.False (s.inboxChat.playWithMeButton.collider.enabled);
 		IMServer.SetRoom ("bob", "gone");
+		NetworkLobby.WebRooms.Add (new WebRoomInfo { GameId = "gone" });
 		Play (0.1f);
 		Assert.True (Logged ("Error", "null room"));
+		Assert.False (Logged ("Exception", ""));
 		Room ("old", 1, 4, new Hashtable { { "version", 0.5 } });
 		Play (0.1f);
 		Assert.Contains ("older version", GuiManager.Current.Text);

@@ -43,7 +43,7 @@ namespace UnityEngine
 		}
 
 		public static bool isEditor {
-			get { return false; }
+			get { return Host.Editor; }
 		}
 
 		public static string dataPath {

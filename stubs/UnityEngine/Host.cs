@@ -19,6 +19,9 @@ namespace UnityEngine
 		// What Application.dataPath returns.
 		public static string DataPath = DefaultDataPath ();
 
+		// What Application.isEditor returns: false, as in a player, unless the host sets it.
+		public static bool Editor;
+
 		// One frame: Time advances by dt (times timeScale); then Start for scripts that have not had
 		// it, FixedUpdate and a rigidbody step for every fixedDeltaTime of game time passed, Update,
 		// due Invokes, coroutines, LateUpdate. Log lines written on other threads since the last frame
@@ -128,7 +131,7 @@ namespace UnityEngine
 		// Clears the scene (no messages are sent; every object left compares equal to null), coroutines,
 		// Invokes, Time, stored assets, shaders, layers, prefs (keepSavedPrefs: back to what
 		// PlayerPrefs.Save stored, as after a restart), log callbacks, crash reports, mouse,
-		// Social.localUser, level name and DataPath.
+		// Social.localUser, level name, DataPath and Editor.
 		public static void Reset (bool keepSavedPrefs = false)
 		{
 			Engine.mainThread = Thread.CurrentThread.ManagedThreadId;
@@ -145,6 +148,7 @@ namespace UnityEngine
 			Input.Reset ();
 			Social.Reset ();
 			DataPath = DefaultDataPath ();
+			Editor = false;
 		}
 	}
 }
