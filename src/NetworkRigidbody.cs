@@ -315,7 +315,6 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 				PrepareRacer prep = gameObject.GetComponentInChildren<PrepareRacer>();
 				if(prep != null) prep.Init(current_body_texture, string.Empty, current_helmet_texture, current_flag_texture);
 				else Debug.LogError("PrepareRacer is null");
-				string flag = "";
 
 				foreach(SetTextureFromPlayerPref bodyTexture in gameObject.GetComponentsInChildren<SetTextureFromPlayerPref>()) {
 					if(bodyTexture) bodyTexture.LoadLocal();
@@ -361,7 +360,7 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 			transform.parent = carsFolder.transform;
 		}
 		
-		UIPanel panel = ((Transform)this.transform).GetComponent<UIPanel>();
+		UIPanel panel = this.transform.GetComponent<UIPanel>();
 		if(panel) {
 			GameObject.Destroy(panel);
 		}
@@ -481,7 +480,6 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 			yield return new WaitForSeconds(0.5f);
 			flag = utiles.findChildByName<Transform>(this.transform, "flag", false);
 		}
-		Transform flagpole = utiles.findChildByName<Transform>(this.transform, "pole", false);
 		SkinnedMeshRenderer carflagMesh = flag.GetComponent<SkinnedMeshRenderer>();
 		
 		var flagMat = new Material(Shader.Find("Unlit/Texture"));
@@ -808,13 +806,13 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 		Quaternion angPCur =  Quaternion.Euler(transform.localEulerAngles);
 		
 		
-		Quaternion quaternioncP_Angle0 = Quaternion.Euler( m_State.angularVelocity * Time.fixedDeltaTime);
-		Quaternion rotS = angP * quaternioncP_Angle0;
+		Quaternion remoteStepRot = Quaternion.Euler( m_State.angularVelocity * Time.fixedDeltaTime);
+		Quaternion rotS = angP * remoteStepRot;
 		
-		Quaternion quaternioncP_Angle1 = Quaternion.Euler( rigidbody.angularVelocity * Time.fixedDeltaTime);
-		Quaternion rotP = angPCur * quaternioncP_Angle1;
-		Quaternion quaternioncP_Angle2 =  Quaternion.Inverse(rotS) * rotP ;
-		Vector3 euler = quaternioncP_Angle2.eulerAngles;
+		Quaternion localStepRot = Quaternion.Euler( rigidbody.angularVelocity * Time.fixedDeltaTime);
+		Quaternion rotP = angPCur * localStepRot;
+		Quaternion rotError =  Quaternion.Inverse(rotS) * rotP ;
+		Vector3 euler = rotError.eulerAngles;
 		
 		// eulerAngles are in 0..360; mapping values above 180 into -180..180 makes a small tilt
 		// the other way read as a small negative angle instead of near 360.
@@ -832,24 +830,23 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 		}
 		// Only the yaw error is kept in euler; it still feeds the 45-degree test below.
 		euler.z = euler.x = 0;
-		Vector3 f = euler * -0.1f;
 		
 		// Nine repeated multiplications project the reported rotation nine fixed steps ahead at
 		// the reported angular velocity.
-		Quaternion quaternioncP_Angle2_1 =  angP * 
-			quaternioncP_Angle0 * quaternioncP_Angle0 * quaternioncP_Angle0 * quaternioncP_Angle0 * quaternioncP_Angle0 * quaternioncP_Angle0 * quaternioncP_Angle0 *
-				quaternioncP_Angle0 * quaternioncP_Angle0;//predict rotation
+		Quaternion remotePredictedRot =  angP * 
+			remoteStepRot * remoteStepRot * remoteStepRot * remoteStepRot * remoteStepRot * remoteStepRot * remoteStepRot *
+				remoteStepRot * remoteStepRot;//predict rotation
 		
 		
 		
 		// The same nine-step projection for the local body, so both sides are compared at the same
 		// future moment.
-		Quaternion quaternioncP_Angle2_2 =  angPCur*
-			quaternioncP_Angle1 * quaternioncP_Angle1 * quaternioncP_Angle1 * quaternioncP_Angle1 * quaternioncP_Angle1 * quaternioncP_Angle1 * quaternioncP_Angle1 *
-				quaternioncP_Angle1 * quaternioncP_Angle1;//predict angle
+		Quaternion localPredictedRot =  angPCur*
+			localStepRot * localStepRot * localStepRot * localStepRot * localStepRot * localStepRot * localStepRot *
+				localStepRot * localStepRot;//predict angle
 		
-		Quaternion quaternioncP_Angle3 =  Quaternion.Inverse(quaternioncP_Angle2_1) * quaternioncP_Angle2_2;
-		Vector3 euler1 = quaternioncP_Angle3.eulerAngles;
+		Quaternion predictedRotError =  Quaternion.Inverse(remotePredictedRot) * localPredictedRot;
+		Vector3 euler1 = predictedRotError.eulerAngles;
 		
 		if (euler1.x > 180) 
 		{
@@ -864,17 +861,17 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 			euler1.z -= 360;
 		}
 		
-		bool f2 = false;
+		bool largeTilt = false;
 		
-		// Roll and pitch errors under 25 degrees are dropped; above that, f2 forces the direct
-		// Slerp path instead of torque.
+		// Roll and pitch errors under 25 degrees are dropped; above that, largeTilt forces the
+		// direct Slerp path instead of torque.
 		if (Mathf.Abs(euler1.z) < 25) 
 		{
 			euler1.z = 0;
 		}
 		else 
 		{
-			f2 = true;
+			largeTilt = true;
 		}
 		if (Mathf.Abs(euler1.x) < 25) 
 		{
@@ -882,12 +879,12 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 		}
 		else 
 		{
-			f2 = true;
+			largeTilt = true;
 		}
 		Vector3 r2 = euler1 * -0.007f;
 		// Large yaw error or large roll/pitch error snaps toward the reported rotation at
 		// fixedDeltaTime * 2 per step; otherwise a small counter-torque nudges it.
-		if(euler.magnitude > 45 || f2)
+		if(euler.magnitude > 45 || largeTilt)
 		{
 			rigidbody.rotation = Quaternion.Slerp(angPCur, angP, Time.fixedDeltaTime*2);
 		}
