@@ -342,7 +342,7 @@ public class MainMenuScene
 	public List<string> Rows (ChatView view = null)
 	{
 		return Shown (view).ConvertAll (row => {
-			ChatIcon.LangeGuiItems items = row.Currect;
+			ChatIcon.LangeGuiItems items = row.Current;
 			string text = items.messageName.text + (items.messageText.text.Length > 0 ? " " + items.messageText.text : "");
 			return Regex.Replace (text, @"\[[0-9A-Fa-f#-]*\]", "") + " (" + items.messageTime.text + ")";
 		});

@@ -12,25 +12,25 @@ using System.Collections;
 public class ChatIcon : MonoBehaviour
 {
     /// <summary>
-    /// Null until first read or Awake; the Currect getter then falls back to LeftToRight.
+    /// Null until first read or Awake; the Current getter then falls back to LeftToRight.
     /// </summary>
-    private ChatIcon.LangeGuiItems currect;
+    private ChatIcon.LangeGuiItems current;
     private static ChatMessage privateMsg = null;
-    public ChatIcon.LangeGuiItems Currect
+    public ChatIcon.LangeGuiItems Current
     {
         get
         {
-            if (this.currect == null)
+            if (this.current == null)
             {
-                this.Currect = this.LeftToRight;
+                this.Current = this.LeftToRight;
             }
-            return this.currect;
+            return this.current;
         }
         set
         {
             // Assigning the same set again returns early, so its widgets are not re-toggled and
             // hidden panels stay as they are.
-            if (this.currect == value)
+            if (this.current == value)
             {
                 return;
             }
@@ -38,7 +38,7 @@ public class ChatIcon : MonoBehaviour
             // loses its buttons and labels.
             this.LeftToRight.SetActive(this.LeftToRight == value);
             this.RightToLeft.SetActive(this.RightToLeft == value);
-            this.currect = value;
+            this.current = value;
         }
     }
     public ChatIcon.LangeGuiItems LeftToRight = new ChatIcon.LangeGuiItems();
@@ -76,14 +76,14 @@ public class ChatIcon : MonoBehaviour
         // The row starts collapsed to zero height and only takes its stored targetScale once
         // setChatMessage fills it.
         base.transform.localScale = new Vector3(base.transform.localScale.x, 0, base.transform.localScale.z);
-        this.Currect = this.LeftToRight;
+        this.Current = this.LeftToRight;
     }
     private void Start()
     {
     }
     private void OnClick()
     {
-        this.Currect.messageOptions.GetComponent<ChatOptions>().Popup.SetActive(false);
+        this.Current.messageOptions.GetComponent<ChatOptions>().Popup.SetActive(false);
     }
     private string time_elapsed_string(long seconds, long serverTime)
     {
@@ -137,15 +137,15 @@ public class ChatIcon : MonoBehaviour
             // trimming.
             if (utiles.IsArabic(chatMessage.Message))
             {
-                this.Currect = this.RightToLeft;
-                this.Currect.messageText.mFixArabic = true;
+                this.Current = this.RightToLeft;
+                this.Current.messageText.mFixArabic = true;
             }
             else
             {
-                this.Currect = this.LeftToRight;
+                this.Current = this.LeftToRight;
             }
-            this.Currect.messageName.mFixArabic = false;
-            this.Currect.messageName.text = utiles.ToArabic(chatMessage.SenderName);
+            this.Current.messageName.mFixArabic = false;
+            this.Current.messageName.text = utiles.ToArabic(chatMessage.SenderName);
             string msg = chatMessage.Message.Trim();
             if (ChatView.instance != null && ChatView.instance.showShortMessage) 
             {
@@ -166,18 +166,18 @@ public class ChatIcon : MonoBehaviour
                         msg = msg.Remove(50, msg.Length - 50);
                         msg += " ... ";
                     }
-                    var pos = this.Currect.messageName.transform.localPosition;
+                    var pos = this.Current.messageName.transform.localPosition;
                     pos.x = 0.1f;
-                    this.Currect.messageName.transform.localPosition = pos;
+                    this.Current.messageName.transform.localPosition = pos;
                 }
             }
             else if (ChatView.instance != null)
             {
                 if (!utiles.IsArabic(chatMessage.Message))
                 {
-                    var pos = this.Currect.messageName.transform.localPosition;
+                    var pos = this.Current.messageName.transform.localPosition;
                     pos.x = -0.625f;
-                    this.Currect.messageName.transform.localPosition = pos;
+                    this.Current.messageName.transform.localPosition = pos;
                 }
             }
             // Carriage returns become line feeds so the first line split below also works on
@@ -202,22 +202,22 @@ public class ChatIcon : MonoBehaviour
                 // Joinable-room messages replace the name label with the text built by
                 // RefreshJoinMessage instead of name plus first line.
                 currentChatMessage.RefreshJoinMessage(false, PhotonNetwork.room != null);
-                this.Currect.messageName.text = currentChatMessage.Message;
+                this.Current.messageName.text = currentChatMessage.Message;
             }
-            else if (this.Currect == this.RightToLeft)
+            else if (this.Current == this.RightToLeft)
             {
-                this.Currect.messageName.text = "[#FFFFF]" + utiles.ToArabic(shortName) + " : [-]" + this.Currect.messageName.text;
+                this.Current.messageName.text = "[#FFFFF]" + utiles.ToArabic(shortName) + " : [-]" + this.Current.messageName.text;
             }
             else
             {
-                this.Currect.messageName.text += "[#FFFFF] : " + shortName;
+                this.Current.messageName.text += "[#FFFFF] : " + shortName;
             }
             // A single "w" measures one line's height; dividing the full text height by it gives a
             // line count, plus 0.5. For example, text three lines tall gives 3.5.
-            this.Currect.messageText.text = "w";
-            float h = this.Currect.messageText.relativeSize.y;
-            this.Currect.messageText.text = msg;
-            this.linesCount = this.Currect.messageText.relativeSize.y / h + 0.5f;
+            this.Current.messageText.text = "w";
+            float h = this.Current.messageText.relativeSize.y;
+            this.Current.messageText.text = msg;
+            this.linesCount = this.Current.messageText.relativeSize.y / h + 0.5f;
             // With no body text a fixed 0.7 is used so the background still covers the name line.
             if (string.IsNullOrEmpty(msg))
             {
@@ -225,7 +225,7 @@ public class ChatIcon : MonoBehaviour
             }
             if (chatMessage.TimeInSeconds == null)
             {
-                this.Currect.messageTime.text = string.Empty;
+                this.Current.messageTime.text = string.Empty;
             }
             else
             {
@@ -233,40 +233,40 @@ public class ChatIcon : MonoBehaviour
             }
             // Own messages are detected by sender id and switch both the out marker and the name
             // color.
-            this.Currect.messageOut.SetActive(chatMessage.SenderId == ConfigFile.UserId);
-            this.Currect.messageName.color = this.Currect.messageOut.activeSelf ? this.msgOutColor : this.msgInColor;
-            this.Currect.report.SetActive(false);
+            this.Current.messageOut.SetActive(chatMessage.SenderId == ConfigFile.UserId);
+            this.Current.messageName.color = this.Current.messageOut.activeSelf ? this.msgOutColor : this.msgInColor;
+            this.Current.report.SetActive(false);
             // The mute and pm slots are optional, so each is checked before use; neither is shown
             // on the user's own messages.
-            if (this.Currect.mute)
+            if (this.Current.mute)
             {
-                currect.mute.SetActive(chatMessage.SenderId != ConfigFile.UserId && ChatView.instance && ChatView.instance.ShowMuteButton);
+                current.mute.SetActive(chatMessage.SenderId != ConfigFile.UserId && ChatView.instance && ChatView.instance.ShowMuteButton);
             }
-            if (this.Currect.pm)
+            if (this.Current.pm)
             {
-                currect.pm.SetActive(chatMessage.SenderId != ConfigFile.UserId && ChatView.instance && ChatView.instance.ShowPMButton);
+                current.pm.SetActive(chatMessage.SenderId != ConfigFile.UserId && ChatView.instance && ChatView.instance.ShowPMButton);
             }
             if (chatMessage.Type == ChatMessageType.RoomJoinable)
             {
-                if (this.Currect.invite)
+                if (this.Current.invite)
                 {
-                    this.Currect.invite.SetActive(false);
+                    this.Current.invite.SetActive(false);
                 }
                 UpdateRoom();
             }
             else
             {
-                if (this.Currect.invite)
+                if (this.Current.invite)
                 {
                     // Invite is hidden in short-message mode and on own messages.
-                    this.Currect.invite.SetActive(ChatView.instance && ChatView.instance.ShowInviteButton && !ChatView.instance.showShortMessage  && chatMessage.SenderId != ConfigFile.UserId);
+                    this.Current.invite.SetActive(ChatView.instance && ChatView.instance.ShowInviteButton && !ChatView.instance.showShortMessage  && chatMessage.SenderId != ConfigFile.UserId);
                 }
-                if (this.Currect.join)
+                if (this.Current.join)
                 {
-                    this.Currect.join.SetActive(false);
+                    this.Current.join.SetActive(false);
                 }
             }
-            this.Currect.messageIn.SetActive(!this.Currect.messageOut.activeSelf);
+            this.Current.messageIn.SetActive(!this.Current.messageOut.activeSelf);
             if (newMessage)
             {
                 base.transform.localScale = new Vector3(base.transform.localScale.x, 0, base.transform.localScale.z);
@@ -278,10 +278,10 @@ public class ChatIcon : MonoBehaviour
             // = 0.136.
             scale.y = (this.imageScale.y - this.backborder) * this.linesCount * 0.7f + this.backborder;
             this.backImage.transform.localScale = scale;
-            var tPos = this.Currect.messageName.transform.localPosition;
+            var tPos = this.Current.messageName.transform.localPosition;
             // The name label is kept near the top edge of the resized background.
             tPos.y = scale.y * 0.5f - 0.03f;
-            this.Currect.messageName.transform.localPosition = tPos;
+            this.Current.messageName.transform.localPosition = tPos;
             this.backImage.GetComponent<UIWidget>().MarkAsChanged();
             // linesCount is changed only after the layout is sized, so these values affect later
             // readers only.
@@ -299,10 +299,10 @@ public class ChatIcon : MonoBehaviour
             base.transform.localScale = new Vector3(base.transform.localScale.x, 0, base.transform.localScale.z);
             return;
         }
-        this.Currect.messageOptions.GetComponent<ChatOptions>().isShowing = false;
+        this.Current.messageOptions.GetComponent<ChatOptions>().isShowing = false;
         if (currentChatMessage != null)
         {
-            this.Currect.messageOptions.GetComponent<ChatOptions>().Setup(currentChatMessage);
+            this.Current.messageOptions.GetComponent<ChatOptions>().Setup(currentChatMessage);
         }
         HideMessageOptions();
         fix();
@@ -336,7 +336,7 @@ public class ChatIcon : MonoBehaviour
     {
         if (chatMessage.TimeInSeconds == null)
         {
-            this.Currect.messageTime.text = string.Empty;
+            this.Current.messageTime.text = string.Empty;
         }
         else
         {
@@ -348,19 +348,19 @@ public class ChatIcon : MonoBehaviour
                 seconds = InboxManager.ServerTimeInSeconds;
             }
             // TimeInSeconds is parsed as a long here, so a non-numeric value throws.
-            string str6 = time_elapsed_string(long.Parse(chatMessage.TimeInSeconds), seconds);
-            if (str6.Length > 0)
+            string elapsed = time_elapsed_string(long.Parse(chatMessage.TimeInSeconds), seconds);
+            if (elapsed.Length > 0)
             {
-                this.Currect.messageTime.mFixArabic = false;
-                this.Currect.messageTime.text = str6;
+                this.Current.messageTime.mFixArabic = false;
+                this.Current.messageTime.text = elapsed;
             }
             else
             {
-                this.Currect.messageTime.mFixArabic = true;
-                LocalizeContainer tempContainer = this.Currect.messageTime.GetComponent<LocalizeContainer>();
+                this.Current.messageTime.mFixArabic = true;
+                LocalizeContainer tempContainer = this.Current.messageTime.GetComponent<LocalizeContainer>();
                 if (tempContainer)
                 {
-                    this.Currect.messageTime.text = tempContainer.DefaultValue();
+                    this.Current.messageTime.text = tempContainer.DefaultValue();
                 }
             }
         }
@@ -368,7 +368,7 @@ public class ChatIcon : MonoBehaviour
 
     public void HideMessageOptions()
     {
-        Currect.messageOptions.gameObject.SendMessage("Hide", SendMessageOptions.DontRequireReceiver);
+        Current.messageOptions.gameObject.SendMessage("Hide", SendMessageOptions.DontRequireReceiver);
     }
 
     [System.Serializable]
@@ -611,41 +611,41 @@ public class ChatIcon : MonoBehaviour
         bool connected = PhotonNetwork.room != null;
         if (ChatView.instance == null)
         {
-            if (this.Currect.join)
+            if (this.Current.join)
             {
-                this.Currect.join.SetActive(false);
+                this.Current.join.SetActive(false);
             }
             return;
         }
         this.Room = null;
         this.WebRoom = null;
-        if (this.Currect.join)
+        if (this.Current.join)
         {
-            this.Currect.join.SetActive(false);
+            this.Current.join.SetActive(false);
         }
         if (this.currentChatMessage == null)
         {
-            if (this.Currect.join)
+            if (this.Current.join)
             {
-                this.Currect.join.SetActive(false);
+                this.Current.join.SetActive(false);
             }
             return;
         }
         if (this.currentChatMessage.Type != ChatMessageType.RoomJoinable)
         {
-            if (this.Currect.join)
+            if (this.Current.join)
             {
-                this.Currect.join.SetActive(false);
+                this.Current.join.SetActive(false);
             }
             return;
         }
         if (this.currentChatMessage.SenderId == ConfigFile.UserId)
         {
-            if (this.Currect.join)
+            if (this.Current.join)
             {
-                this.Currect.join.SetActive(false);
+                this.Current.join.SetActive(false);
                 currentChatMessage.RefreshJoinMessage(false, connected);
-                this.Currect.messageName.text = currentChatMessage.Message;
+                this.Current.messageName.text = currentChatMessage.Message;
             }
             return;
         }
@@ -656,11 +656,11 @@ public class ChatIcon : MonoBehaviour
         if (memberStatus == null)
         {
             currentChatMessage.RefreshJoinMessage(false, connected);
-            this.Currect.messageName.text = currentChatMessage.Message;
+            this.Current.messageName.text = currentChatMessage.Message;
             return;
         }
-        // Status 6 is the only state in which message is read as a room name.
-        if (memberStatus.status == 6)
+        // Playing is the only state in which message is read as a room name.
+        if (memberStatus.status == ExitGames.Client.Photon.Chat.ChatUserStatus.Playing)
         {
             string roomName = (string)memberStatus.message;
             if (roomName.NotNullOrEmpty())
@@ -682,11 +682,11 @@ public class ChatIcon : MonoBehaviour
                             if (gameIsPlaying)
                             {
                                 if (NetworkLobby.UseWebRooms) { WebRoom = ChatView.instance.webRooms[i]; Room = null; } else { WebRoom = null; Room = ChatView.instance.rooms[i]; }
-                                if (this.Currect.join)
+                                if (this.Current.join)
                                 {
-                                    this.Currect.join.SetActive(!connected);
+                                    this.Current.join.SetActive(!connected);
                                     currentChatMessage.RefreshJoinMessage(true, connected);
-                                    this.Currect.messageName.text = currentChatMessage.Message;
+                                    this.Current.messageName.text = currentChatMessage.Message;
                                 }
                             }
                         }
@@ -698,21 +698,21 @@ public class ChatIcon : MonoBehaviour
             }
             else
             {
-                if (this.Currect.join)
+                if (this.Current.join)
                 {
-                    this.Currect.join.SetActive(false);
+                    this.Current.join.SetActive(false);
                     currentChatMessage.RefreshJoinMessage(false, connected);
-                    this.Currect.messageName.text = currentChatMessage.Message;
+                    this.Current.messageName.text = currentChatMessage.Message;
                 }
             }
         }
         else
         {
-            if (this.Currect.join)
+            if (this.Current.join)
             {
-                this.Currect.join.SetActive(false);
+                this.Current.join.SetActive(false);
                 currentChatMessage.RefreshJoinMessage(false, connected);
-                this.Currect.messageName.text = currentChatMessage.Message;
+                this.Current.messageName.text = currentChatMessage.Message;
             }
         }
     }

@@ -61,7 +61,7 @@ public class ChatActionTests : GameTest
 		Say ("spam");
 		Click (scene.chatRoom.muteBtn);
 		Answer ("Tap a player's mute button to hide their messages.");
-		Click (Row ("bob").Currect.mute);
+		Click (Row ("bob").Current.mute);
 		Answer ("Mute Bob?");
 		Settle (0.1f);
 		Assert.Equal (new[] { "Player : hi all (now)" }, scene.Rows ());
@@ -74,12 +74,12 @@ public class ChatActionTests : GameTest
 	{
 		MainMenuWithBob ();
 		Say ("anyone?");
-		Click (Row ("bob").Currect.pm);
+		Click (Row ("bob").Current.pm);
 		Answer ("Message to Bob", "hi bob");
 		Assert.Contains (IMServer.Messages ("bob"), m => m.From == "me" && m.Text == "hi bob");
 		IMServer.Block ("me", "bob");
 		Settle (0.1f);
-		Click (Row ("bob").Currect.pm);
+		Click (Row ("bob").Current.pm);
 		Answer ("Bob is blocked.");
 		Assert.Single (IMServer.Messages ("bob"));
 	}
@@ -92,7 +92,7 @@ public class ChatActionTests : GameTest
 		Enter ("r1", null);
 		Click (scene.chatRoom.inviteButton);
 		Answer ("Tap a player's invite button to invite them to your game.");
-		Click (Row ("bob").Currect.invite);
+		Click (Row ("bob").Current.invite);
 		Answer ("Bob");
 		Settle (0.5f);
 		Assert.Equal ("You invited Bob to play with you. (now)", scene.Rows () [0]);
@@ -107,7 +107,7 @@ public class ChatActionTests : GameTest
 		MainMenuWithBob ();
 		scene.Send ("mine");
 		Say ("his");
-		Func<string, bool[]> buttons = id => new[] { Row (id).Currect.pm.activeSelf, Row (id).Currect.mute.activeSelf, Row (id).Currect.invite.activeSelf };
+		Func<string, bool[]> buttons = id => new[] { Row (id).Current.pm.activeSelf, Row (id).Current.mute.activeSelf, Row (id).Current.invite.activeSelf };
 		Assert.Equal (new[] { true, false, false }, buttons ("bob"));
 		Click (scene.chatRoom.inviteButton);
 		Assert.Empty (GuiManager.Dialogs);
@@ -149,8 +149,8 @@ public class ChatActionTests : GameTest
 
 	void Join (ChatIcon row)
 	{
-		Assert.True (row.Currect.join.activeSelf);
-		Click (row.Currect.join);
+		Assert.True (row.Current.join.activeSelf);
+		Click (row.Current.join);
 		Answer ("Join bob's game?");
 		Settle (0.2f);
 	}
@@ -181,7 +181,7 @@ public class ChatActionTests : GameTest
 		Func<string, string> status = room => {
 			As ("bob", () => bob.chatClient.SetOnlineStatus (ChatUserStatus.Playing, room));
 			Settle (2.2f);
-			return (Row ("bob").Currect.join.activeSelf ? "join " : "") + scene.Rows () [0];
+			return (Row ("bob").Current.join.activeSelf ? "join " : "") + scene.Rows () [0];
 		};
 		InvitedBy ("full");
 		Assert.Equal ("bob invited you..please wait (now)", status ("full"));
@@ -189,7 +189,7 @@ public class ChatActionTests : GameTest
 		Assert.Equal ("join bob invited you to play (now)", status ("open"));
 		As ("bob", () => bob.chatClient.SetOnlineStatus (ChatUserStatus.Online));
 		Settle (2.2f);
-		Assert.False (Row ("bob").Currect.join.activeSelf);
+		Assert.False (Row ("bob").Current.join.activeSelf);
 		Assert.Equal ("join bob invited you to play (now)", status ("open"));
 		PhotonNetwork.JoinRoom ("mine");
 		Assert.Equal ("bob invited you ,go to garage chat (now)", status ("open"));

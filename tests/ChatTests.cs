@@ -59,8 +59,8 @@ public class ChatTests : GameTest
 	// The options button of a row, shown on other players' lines.
 	static ChatOptions Options (ChatIcon row)
 	{
-		Assert.True (row.Currect.messageOptions.activeSelf);
-		return row.Currect.messageOptions.GetComponent<ChatOptions> ();
+		Assert.True (row.Current.messageOptions.activeSelf);
+		return row.Current.messageOptions.GetComponent<ChatOptions> ();
 	}
 
 	[Fact]
@@ -157,7 +157,7 @@ public class ChatTests : GameTest
 		Receive (s, "bob", "hi there");
 		s.Send ("mine");
 		Assert.Equal (new[] { "Player : mine (now)", "BOB : hi there (now)" }, s.Rows ());
-		ChatIcon.LangeGuiItems bobs = Shown (s, "hi there").Currect, mine = Shown (s, "mine").Currect;
+		ChatIcon.LangeGuiItems bobs = Shown (s, "hi there").Current, mine = Shown (s, "mine").Current;
 		Assert.True (bobs.messageIn.activeSelf && !bobs.messageOut.activeSelf);
 		Assert.True (mine.messageOut.activeSelf && !mine.messageIn.activeSelf);
 	}
@@ -188,7 +188,7 @@ public class ChatTests : GameTest
 		Assert.EndsWith (" : BOB (1 h)", rows[1]);
 		Assert.Equal ("BOB : one two\nthree (2 h)", rows[2]);
 		ChatIcon arabic = Shown (s, "مرحبا");
-		Assert.Same (arabic.RightToLeft, arabic.Currect);
+		Assert.Same (arabic.RightToLeft, arabic.Current);
 		Assert.False (arabic.LeftToRight.messageName.gameObject.activeSelf);
 		Assert.True (arabic.RightToLeft.messageText.mFixArabic);
 		List<ChatMessage> slots = s.chatView.supportMessages;
@@ -306,7 +306,7 @@ public class ChatTests : GameTest
 		a.SendMessage ("OnClick");
 		Receive (s, "me", "mine");
 		Assert.False (a.Popup.activeSelf || a.isShowing);
-		Assert.False (Shown (s, "mine").Currect.messageOptions.activeSelf);
-		Assert.True (Shown (s, "b").Currect.messageOptions.activeSelf);
+		Assert.False (Shown (s, "mine").Current.messageOptions.activeSelf);
+		Assert.True (Shown (s, "b").Current.messageOptions.activeSelf);
 	}
 }
