@@ -291,7 +291,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 
 
 		if (chatClient.TryGetChannel (selectedChannelName, false, out selectedChannel)) {
-			string json_msgs = JsonMapper.ToJson((List<object>)selectedChannel.Messages);
+			string json_msgs = JsonMapper.ToJson(selectedChannel.Messages);
 		    DriftClubManager.instance.Report(ConfigFile.UserId, ReportType.REPORT_CHAT_CONTENT, target_id, string.Empty, string.Empty, json_msgs, msg);
 		}
 
@@ -315,7 +315,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 		string channelName = ChatRoom.Instance.selectedChannelName;
 		var chatMessage = new ChatMessageV2 {
 			SenderId = ConfigFile.UserId, SenderName = UserName, 
-			Type=1,Message = msg, Time = NetworkLobby.ServerTime.ToString (),
+			Type=ChatMessageType.RoomJoinable,Message = msg, Time = NetworkLobby.ServerTime.ToString (),
 			ReceiverId = receiverId,ReceiverName = receiverName,RoomName = PhotonNetwork.room.name
 		};		
 		chatClient.PublishMessage(channelName, chatMessage);
@@ -348,7 +348,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 	{
 		if (PhotonNetwork.room.customProperties.ContainsKey ("RoomType")) {
 			string temp = (string)PhotonNetwork.room.customProperties ["RoomType"];
-			bool isSmallRoom = temp == "Free" ? true : false;
+			bool isSmallRoom = temp == "Free";
 
 			if (isSmallRoom) {
 				JoinChannel (PhotonNetwork.room.name);
@@ -497,14 +497,13 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 	public void OnPrivateMessage (string sender, object message, string channelName)
 	{
 		ExitGames.Client.Photon.Chat.ChatChannel inChannel = this.chatClient.PrivateChannels [channelName];
-		object msg = message;
-		Debug.Log (msg.ToString ());
-		if (sender != ConfigFile.UserId && msg is AddFriendMessage) {
-			((AddFriendMessage)msg).Sender = sender;
-			HandleAddFriendMessage (channelName, (AddFriendMessage)msg);
-		} else if (sender != ConfigFile.UserId && msg is InviteMessage) {
-			((InviteMessage)msg).Sender = sender;
-			HandleInviteMessage ((InviteMessage)msg);
+		Debug.Log (message.ToString ());
+		if (sender != ConfigFile.UserId && message is AddFriendMessage) {
+			((AddFriendMessage)message).Sender = sender;
+			HandleAddFriendMessage (channelName, (AddFriendMessage)message);
+		} else if (sender != ConfigFile.UserId && message is InviteMessage) {
+			((InviteMessage)message).Sender = sender;
+			HandleInviteMessage ((InviteMessage)message);
 		}
 	}
 
@@ -675,12 +674,11 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 
     void OnInviteGroupAccepted()
     {
-        InviteMessage inviteMsg = null;
         InviteMessage invite = (InviteMessage)requestReplyData;
         GroupsManager.Instance.AddGroup(invite.Group);
 
         string message = UserName + " accepted your group request";
-        inviteMsg = new InviteMessage
+        InviteMessage inviteMsg = new InviteMessage
         {
             Sender = UserName,
             Type = 1,
@@ -698,12 +696,11 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 
     void OnInviteGroupRejected()
     {
-        InviteMessage inviteMsg = null;
         InviteMessage invite = (InviteMessage)requestReplyData;
         GroupsManager.Instance.RemoveGroup(invite.Group);
 
         string message = UserName + " rejected your group request";
-        inviteMsg = new InviteMessage
+        InviteMessage inviteMsg = new InviteMessage
         {
             Sender = UserName,
             Type = 1,

@@ -235,9 +235,8 @@ public class ChatView : MonoBehaviour
 				else
 				{
 					children[j].setChatMessage(msg, i + 1);
-					float offsetY = 0;
 					children[j].transform.localPosition =
-						new Vector3(cellSize.x, -cellSize.y * (yIter - msg.linesCount * 0.5f) + offsetY, children[j].transform.localPosition.z);
+						new Vector3(cellSize.x, -cellSize.y * (yIter - msg.linesCount * 0.5f), children[j].transform.localPosition.z);
 				}
 			}
 			else
@@ -409,7 +408,7 @@ public class ChatView : MonoBehaviour
                         cM.ReceiverName = chatMessage.ReceiverName;
                         cM.Type = chatMessage.Type;
                         cM.RefreshJoinMessage(false, false);
-                        if (chatMessage.Type == 1 && chatMessage.SenderId != ConfigFile.UserId)
+                        if (chatMessage.Type == ChatMessageType.RoomJoinable && chatMessage.SenderId != ConfigFile.UserId)
                         {
                             // We received a private message, subscribe to our chatpartner for online status...
                             ChatManager.Instance.chatClient.AddFriends(new string[] { chatMessage.SenderId });

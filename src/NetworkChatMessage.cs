@@ -44,17 +44,17 @@ public class ChatMessage : MessageClass
 			Message="null";
 			return;
 		}
-		string temp = Encoding.UTF8.GetString(data);
-        ChatMessage temp2 = JsonMapper.ToObject<ChatMessage>(temp);
-        Type = temp2.Type;
-        SenderId = temp2.SenderId;
-        SenderName = temp2.SenderName;
-        Message = temp2.Message;
-		ChannelName = temp2.ChannelName;
-		Time = temp2.Time;
-		TimeInSeconds = temp2.TimeInSeconds;
-		linesCount = temp2.linesCount;
-		previewsLines = temp2.previewsLines;
+		string json = Encoding.UTF8.GetString(data);
+        ChatMessage received = JsonMapper.ToObject<ChatMessage>(json);
+        Type = received.Type;
+        SenderId = received.SenderId;
+        SenderName = received.SenderName;
+        Message = received.Message;
+		ChannelName = received.ChannelName;
+		Time = received.Time;
+		TimeInSeconds = received.TimeInSeconds;
+		linesCount = received.linesCount;
+		previewsLines = received.previewsLines;
 		SetIsLoaded(true);
 	}
 
@@ -84,26 +84,26 @@ public class ChatMessageV2 : ChatMessage
         {
 	          return;
 		}
-        string temp = Encoding.UTF8.GetString(GetData());
-		ChatMessageV2 temp2 = JsonMapper.ToObject<ChatMessageV2>(temp);
-        Type = temp2.Type;
-		SenderId = temp2.SenderId;
-		SenderName = temp2.SenderName;
-		Message = temp2.Message;
-		ChannelName = temp2.ChannelName;
-		Time = temp2.Time;
-		TimeInSeconds = temp2.TimeInSeconds;
-		linesCount = temp2.linesCount;
-		previewsLines = temp2.previewsLines;
-		ReceiverId = temp2.ReceiverId;
-		ReceiverName = temp2.ReceiverName;
-		RoomName = temp2.RoomName;
+        string json = Encoding.UTF8.GetString(GetData());
+		ChatMessageV2 received = JsonMapper.ToObject<ChatMessageV2>(json);
+        Type = received.Type;
+		SenderId = received.SenderId;
+		SenderName = received.SenderName;
+		Message = received.Message;
+		ChannelName = received.ChannelName;
+		Time = received.Time;
+		TimeInSeconds = received.TimeInSeconds;
+		linesCount = received.linesCount;
+		previewsLines = received.previewsLines;
+		ReceiverId = received.ReceiverId;
+		ReceiverName = received.ReceiverName;
+		RoomName = received.RoomName;
 		SetIsLoaded(true);
 	}
 
 	public override void RefreshJoinMessage(bool joined,bool i_am_playing){
 
-		if (Type == 1) {
+		if (Type == ChatMessageType.RoomJoinable) {
 			if (SenderId == ConfigFile.UserId) {
 				Message = "[ffffff]You invited " + ReceiverName + " to play with you.";
 			} else {
