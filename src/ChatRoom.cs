@@ -108,10 +108,9 @@ public class ChatRoom : MonoBehaviour
 		chatView.ResetView();
 
 		// Check if we can chat...
-		bool enabled = true;
 		// If the chat client exists but cannot chat, a reconnect is started and input stays
 		// disabled; OnChatConnected will run Init once the client is back.
-		if (enabled && ChatManager.Instance != null && ChatManager.Instance.chatClient != null)
+		if (ChatManager.Instance != null && ChatManager.Instance.chatClient != null)
 		{
 			if (!ChatManager.Instance.chatClient.CanChat)
 			{
@@ -398,8 +397,7 @@ public class ChatRoom : MonoBehaviour
 
 			if (ChatManager.Instance != null && ChatManager.Instance.chatClient != null)
 			{
-				bool enabled = true;
-				if (enabled && !ChatManager.Instance.chatClient.CanChat)
+				if (!ChatManager.Instance.chatClient.CanChat)
 				{
 					ChatManager.Instance.Init();
 					SetState(false);

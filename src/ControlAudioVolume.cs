@@ -24,7 +24,7 @@ public class ControlAudioVolume : MonoBehaviour {
             audio.Stop();
         }
     }
-    void Awake2()
+    void LoadVolumes()
     {
 		// Stored volumes are read only once for all instances; 0.5 is used when none are saved.
 		if(!Settings.Initialized){
@@ -50,7 +50,7 @@ public class ControlAudioVolume : MonoBehaviour {
         }
     }
 	void Start () {
-        Awake2();
+        LoadVolumes();
         if (audio != null && audio.clip != null && audio.playOnAwake)
         {
             AudioLocalization fa = GetComponent<AudioLocalization>();

@@ -41,7 +41,6 @@ public class CrashReport : MonoBehaviour
             time = string.Empty;
             loadedScene = string.Empty;
             condition = string.Empty;
-            stacktrace = stacktrace;
             count = 0;
             sendedToServer = false;
             tryingToSendToServer = false;
@@ -136,7 +135,6 @@ public class CrashReport : MonoBehaviour
         {
             lock (addedErrors)
             {
-                int errorCount = addedErrors[key].count;
                 // Skips entries already sent or being sent, so one error is never posted twice at
                 // the same time.
                 if (addedErrors[key].sendedToServer || addedErrors[key].tryingToSendToServer) continue;

@@ -446,11 +446,11 @@ public class InboxChatRoom : MonoBehaviour
     {
         // Looks up the room in the web list and in Photon's list; which one is used depends on
         // UseWebRooms, and that one must be found.
-        WebRoomInfo _room = NetworkLobby.WebRooms.Find(x => x.GameId.Equals(roomId));
-        RoomInfo __room = PhotonNetwork.GetRoomList().ToList().Find(x => x.name.Equals(roomId));
+        WebRoomInfo foundWebRoom = NetworkLobby.WebRooms.Find(x => x.GameId.Equals(roomId));
+        RoomInfo foundRoom = PhotonNetwork.GetRoomList().ToList().Find(x => x.name.Equals(roomId));
 
         // error
-        if (NetworkLobby.UseWebRooms ? _room == null : __room == null)
+        if (NetworkLobby.UseWebRooms ? foundWebRoom == null : foundRoom == null)
         {
             Debug.LogError("null room");
             return;
@@ -458,26 +458,26 @@ public class InboxChatRoom : MonoBehaviour
 
         // The room's version must equal the client's exactly; an older room and a newer room each
         // show a different message.
-        double _roomVersion = -1;
+        double roomVersion = -1;
         if (NetworkLobby.UseWebRooms)
-            _roomVersion = (double)_room.CreateOptions.CustomProperties["version"];
+            roomVersion = (double)foundWebRoom.CreateOptions.CustomProperties["version"];
         else
-            _roomVersion = (double)__room.customProperties["version"];
+            roomVersion = (double)foundRoom.customProperties["version"];
 
-        if (_roomVersion < NetworkLobby.version)
+        if (roomVersion < NetworkLobby.version)
         {
             GuiManager.ShowGameIsOldVersion();
             return;
         }
-        else if (_roomVersion > NetworkLobby.version)
+        else if (roomVersion > NetworkLobby.version)
         {
             GuiManager.ShowUpdateToJoin();
             return;
         }
 
         // In web rooms the player count is read from ActorNr.
-        int playerCount = NetworkLobby.UseWebRooms ? _room.ActorNr : __room.playerCount;
-        int maxPlayers = NetworkLobby.UseWebRooms ? _room.CreateOptions.MaxPlayers : __room.maxPlayers;
+        int playerCount = NetworkLobby.UseWebRooms ? foundWebRoom.ActorNr : foundRoom.playerCount;
+        int maxPlayers = NetworkLobby.UseWebRooms ? foundWebRoom.CreateOptions.MaxPlayers : foundRoom.maxPlayers;
 
         if (playerCount >= maxPlayers)
         {
@@ -490,15 +490,15 @@ public class InboxChatRoom : MonoBehaviour
         {
             // Writes a false default into the room properties when the key is missing, so the cast
             // below always finds a bool.
-            if (!_room.CreateOptions.CustomProperties.ContainsKey("sessionIsBlocked"))
-                _room.CreateOptions.CustomProperties["sessionIsBlocked"] = false;
-            sessionIsBlocked = (bool)_room.CreateOptions.CustomProperties["sessionIsBlocked"];
+            if (!foundWebRoom.CreateOptions.CustomProperties.ContainsKey("sessionIsBlocked"))
+                foundWebRoom.CreateOptions.CustomProperties["sessionIsBlocked"] = false;
+            sessionIsBlocked = (bool)foundWebRoom.CreateOptions.CustomProperties["sessionIsBlocked"];
         }
         else
         {
-            if (!__room.customProperties.ContainsKey("sessionIsBlocked"))
-                __room.customProperties["sessionIsBlocked"] = false;
-            sessionIsBlocked = (bool)__room.customProperties["sessionIsBlocked"];
+            if (!foundRoom.customProperties.ContainsKey("sessionIsBlocked"))
+                foundRoom.customProperties["sessionIsBlocked"] = false;
+            sessionIsBlocked = (bool)foundRoom.customProperties["sessionIsBlocked"];
         }
         if (sessionIsBlocked)
         {
@@ -512,12 +512,12 @@ public class InboxChatRoom : MonoBehaviour
 
         if (NetworkLobby.UseWebRooms)
         {
-            joinEnu = join(_room, receiver);
+            joinEnu = join(foundWebRoom, receiver);
             StartCoroutine(joinEnu);
         }
         else
         {
-            joinEnu = join(__room, receiver);
+            joinEnu = join(foundRoom, receiver);
             StartCoroutine(joinEnu);
         }
     }
@@ -528,11 +528,11 @@ public class InboxChatRoom : MonoBehaviour
     /// Leaves any current room, waits for region search to finish, connects and polls every 0.2 s
     /// until the lobby is joined, then asks for a token.
     /// </summary>
-    private IEnumerator join(System.Object _rro, GameObject receiver)
+    private IEnumerator join(System.Object roomInfo, GameObject receiver)
     {
         // Exactly one of these two is non-null, depending on the type passed in.
-        webRoom = _rro as WebRoomInfo;
-        room = _rro as RoomInfo;
+        webRoom = roomInfo as WebRoomInfo;
+        room = roomInfo as RoomInfo;
 
         if (PhotonNetwork.inRoom)
         {
@@ -585,8 +585,8 @@ public class InboxChatRoom : MonoBehaviour
         {
             Debug.Log("TakeTheToken : " + tokenReply.Token);
             // Without a saved name a random guest name is used, for example guest42.
-            string name = PlayerPrefsWrapper.GetString("playerName", "guest" + UnityEngine.Random.Range(0, 999));
-            PhotonNetwork.playerName = name;
+            string playerName = PlayerPrefsWrapper.GetString("playerName", "guest" + UnityEngine.Random.Range(0, 999));
+            PhotonNetwork.playerName = playerName;
 
             PhotonNetwork.player.customProperties["version"] = NetworkLobby.version;
 
@@ -631,8 +631,8 @@ public class InboxChatRoom : MonoBehaviour
             }
 
             NetworkLobby.guiState = "PMPlayWithMe";
-            string name_ = NetworkLobby.UseWebRooms ? webRoom.GameId : room.name;
-            PhotonNetwork.JoinRoom(name_);
+            string roomName = NetworkLobby.UseWebRooms ? webRoom.GameId : room.name;
+            PhotonNetwork.JoinRoom(roomName);
         }
         else
         {

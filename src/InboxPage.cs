@@ -40,13 +40,13 @@ public class InboxPage : InboxHandler
                 throw new System.ArgumentNullException();
             // add friends
             var usersWithMsgs = iMFriends.FindAll(x => InboxManager.instance.GetUserMessages(x.friendID).Count > 0 && !x.isBlocked);
-            bool update_ = false;
+            bool changed = false;
             foreach (var frnd in usersWithMsgs)
             {
                 if (!friends.Exists(x => x.friendID.Equals(frnd.friendID)))
                 {
                     friends.Add(frnd);
-                    update_ = true;
+                    changed = true;
                 }
             }
             // remove friends
@@ -61,9 +61,9 @@ public class InboxPage : InboxHandler
             foreach (var frnd in todelete)
             {
                 friends.Remove(frnd);
-                update_ = true;
+                changed = true;
             }
-            update = update_;
+            update = changed;
         }
     }
 

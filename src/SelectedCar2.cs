@@ -59,10 +59,10 @@ public  class SelectedCar2 : MonoBehaviour{
 		// Needs an object named "cars" in the scene.
 		car.transform.parent = carsParent.transform;
 		
-		Transform cone = car.transform.FindChild("Label");
-		if (cone != null)
+		Transform label = car.transform.FindChild("Label");
+		if (label != null)
            {
-                cone.gameObject.SetActiveRecursively(false);
+                label.gameObject.SetActiveRecursively(false);
            }
 		
 		
