@@ -29,56 +29,56 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 	public int networkGroupDebug;
 
 	/// <summary>
-	/// Each role is one bit of playerType (1, 2, 4, 8), so a car can hold several roles at once;
+	/// Each role is one PlayerType bit of playerType, so a car can hold several roles at once;
 	/// receiveInit replaces all bits with the sent value.
 	/// </summary>
 	public bool IsPlayer {
 		get {
-			return (playerType & 1) != 0;
+			return (playerType & (int)PlayerType.Player) != 0;
 		}
 		set {
 			if (value) {
-				playerType |= 1;
+				playerType |= (int)PlayerType.Player;
 			} else {
-				playerType &= ~1;
+				playerType &= ~(int)PlayerType.Player;
 			}
 		}
 	}
 	public bool IsAI {
 		get {
-			return (playerType & 2) != 0;
+			return (playerType & (int)PlayerType.AI) != 0;
 		}
 		set {
 			if (value) {
-				playerType |= 2;
+				playerType |= (int)PlayerType.AI;
 			} else {
-				playerType &= ~2;
+				playerType &= ~(int)PlayerType.AI;
 			}
 		}
 	}
 	
 	public bool IsMultiplayer {
 		get {
-			return (playerType & 4) != 0;
+			return (playerType & (int)PlayerType.MultiPlayer) != 0;
 		}
 		set {
 			if (value) {
-				playerType |= 4;
+				playerType |= (int)PlayerType.MultiPlayer;
 			} else {
-				playerType &= ~4;
+				playerType &= ~(int)PlayerType.MultiPlayer;
 			}
 		}
 	}
 	
 	public bool IsMine {
 		get {
-			return (playerType & 8) != 0;
+			return (playerType & (int)PlayerType.IsMine) != 0;
 		}
 		set {
 			if (value) {
-				playerType |= 8;
+				playerType |= (int)PlayerType.IsMine;
 			} else {
-				playerType &= ~8;
+				playerType &= ~(int)PlayerType.IsMine;
 			}
 		}
 	}
